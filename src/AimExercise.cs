@@ -12,6 +12,7 @@ public partial class AimExercise : MonoBehaviour, IExercise {
     private bool isRunning, exerciseReady;
 
     private AimExerciseTarget[] targets;
+    private Vector3[] startPositions;
     private int randomTargetIndex = 0;
 
     public event Action<float> OnProgressChange;

@@ -31,7 +31,7 @@ public class DifficultySelectUI : MonoBehaviour
         difficultyIcon.sprite = GameManager.instance.playerProfile.difficulty == PlayerProfile.Difficulty.Normal ? normalIcon : hardcoreIcon;
 
         // First run: defaults to Normal and stores 1; Hardcore is stored as 2.
-        if (playerProfile.difficulty == PlayerProfile.Difficulty.Null)
+        if (playerProfile.difficulty == PlayerProfile.Difficulty.None)
         {
             playerProfile.difficulty = PlayerProfile.Difficulty.Normal;
             PlayerPrefs.SetInt("Difficulty", 1);

@@ -9,6 +9,20 @@ public partial class DroneWave : MonoBehaviour
     private Drone[] drones;
     public event Action OnWaveCleared;
     private int dronesDestroyed;
+    private TransformData[] spawnPoints;
+
+    [Serializable]
+    public struct TransformData
+    {
+        public Vector3 pos;
+        public Quaternion rot;
+
+        public void SetPositionAndRotation(Vector3 _pos, Quaternion _rot)
+        {
+            pos = _pos;
+            rot = _rot;
+        }
+    }
 
 	void Start ()
     {

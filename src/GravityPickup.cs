@@ -19,6 +19,9 @@ public partial class GravityPickup : MonoBehaviour
 
     SpriteRenderer sr;
 
+    Vector3 startScale;
+    Vector3 startPosition;
+
     [HideInInspector]
     public bool isActive;
 

@@ -2,6 +2,8 @@ using UnityEngine;
 
 public partial class IgnoreRotation : MonoBehaviour {
 
+	Quaternion rotation;
+
 	// Use this for initialization
 	void Start () {
         // Fixed to a 180° turn about Z.

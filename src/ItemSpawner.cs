@@ -18,6 +18,8 @@ public partial class ItemSpawner : NetworkBehaviour
 
     float timeElapsedWaitingForNextPowerup;
 
+    List<Vector3> availableSpawnPositions;
+
     public event Action<SpriteRenderer> OnPowerupPickedUp;
 
     private void Start()

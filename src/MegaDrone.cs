@@ -50,6 +50,8 @@ public partial class MegaDrone : MonoBehaviour, IDamageable
 	[HideInInspector]
 	public Color defaultColor;
 
+	private Vector3 spawnPosition;
+
 	public MegaDrone()
 	{
 		this.spawnPosition = new Vector3(0f, -20f, 0f);

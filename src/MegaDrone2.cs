@@ -49,6 +49,8 @@ public partial class MegaDrone2 : MonoBehaviour, IDamageable
 
 	private MegaDrone2.State state;
 
+	private Vector3 spawnPosition;
+
 	public MegaDrone2()
 	{
 		this.spawnPosition = new Vector3(0f, -20f, 0f);

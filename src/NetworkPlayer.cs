@@ -15,6 +15,18 @@ public class NetworkPlayer : NetworkBehaviour
     [SyncVar(hook = "HealthChangeHook")]
     public float health;
 
+    // Stands in for the UNET weaver's setter: the hook runs only on the host, as in UNET (on a
+    // client it would recurse through SpaceShip.Damage), then the value is set.
+    public float Networkhealth
+    {
+        get { return health; }
+        set
+        {
+            if (isServer) HealthChangeHook(value);
+            health = value;
+        }
+    }
+
     GameUI gameUI;
     MatchManager matchManager;
     NetworkGame networkGame;

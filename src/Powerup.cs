@@ -34,6 +34,7 @@ public partial class Powerup : NetworkBehaviour
 
     [SerializeField] Type type;
     int index;
+    Vector3 spawnPoint;
 
     private void Start()
     {
@@ -77,6 +78,12 @@ public partial class Powerup : NetworkBehaviour
     public void RpcActivate(Vector3 pos)
     {
         Activate(pos);
+    }
+
+    // Stands in for the UNET weaver's generated caller; the RPC body runs in-process.
+    public void CallRpcActivate(Vector3 pos)
+    {
+        RpcActivate(pos);
     }
 
     public void Activate(Vector3 pos)

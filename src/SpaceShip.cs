@@ -67,6 +67,8 @@ public partial class SpaceShip : MonoBehaviour, IDamageable, ISteeringTarget
 
     private float engineStartVolume;
 
+    private Vector3 lastPosition;
+
     public event System.Action<float> OnHealthChange;
     public event System.Action<float> OnAmmoUsed;
     public event System.Action OnDestroyedPostSlowMotion;

@@ -89,7 +89,7 @@ public class Trainer : MonoBehaviour {
             return;
         }
 
-        if (v.tutorialType != TutorialType.NONE && !Singleton<GameManager>.instance.ignoreTutorial) {
+        if (v.tutorialType != Tutorial.Type.None && !Singleton<GameManager>.instance.ignoreTutorial) {
             trainerUI.DisplayTutorialPopup();
         }
 

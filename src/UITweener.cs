@@ -7,6 +7,32 @@ public partial class UITweener : MonoBehaviour {
     ScaleFrom, MoveFrom, PunchScale, PingPong, ScaleTo, MoveTo
   }
 
+  [Serializable]
+  public struct TweenSettings {
+    public TweenType type;
+    public float delay;
+    public Vector3 vec3;
+    public float time;
+    public iTween.EaseType easeType;
+  }
+
+  public struct DefaultValues {
+    public Vector3 position;
+    public Quaternion rotation;
+    public Vector3 scale;
+
+    public DefaultValues(Vector3 position, Quaternion rotation, Vector3 scale) {
+      this.position = position;
+      this.rotation = rotation;
+      this.scale = scale;
+    }
+  }
+
+  // settings play on enable, disableSettings on Disable.
+  public TweenSettings[] settings = new TweenSettings[0];
+  public TweenSettings[] disableSettings = new TweenSettings[0];
+  private DefaultValues defaultValues;
+
   private void Awake() {
     // The starting transform is captured once, so SetDefaultValues can undo any tween.
     defaultValues = new DefaultValues(transform.position, transform.rotation, transform.localScale);

@@ -1,0 +1,5 @@
+public interface IWeapon
+{
+    void Setup();
+    void HandleAttackInput(SpaceShip.AttackInput input);
+}
