@@ -27,9 +27,6 @@ public class DifficultySelectUI : MonoBehaviour
 
     private void Start()
     {
-        // Chosen before the Null default below, so a Null difficulty shows the hardcore icon here.
-        difficultyIcon.sprite = GameManager.instance.playerProfile.difficulty == PlayerProfile.Difficulty.Normal ? normalIcon : hardcoreIcon;
-
         // First run: defaults to Normal and stores 1; Hardcore is stored as 2.
         if (playerProfile.difficulty == PlayerProfile.Difficulty.None)
         {
@@ -37,6 +34,7 @@ public class DifficultySelectUI : MonoBehaviour
             PlayerPrefs.SetInt("Difficulty", 1);
             UpdateSelectionButtons();
         }
+        difficultyIcon.sprite = GameManager.instance.playerProfile.difficulty == PlayerProfile.Difficulty.Normal ? normalIcon : hardcoreIcon;
     }
 
     public void Activate()

@@ -21,8 +21,8 @@ public abstract class GameTest : IDisposable
 
     public void Dispose()
     {
-        Host.Reset();
         File.Delete(Host.PrefsPath);
+        Host.Reset();
     }
 
     protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
