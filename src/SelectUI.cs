@@ -39,8 +39,8 @@ public class SelectUI : MonoBehaviour
         playerUI.Find("ShipGraphicZ").GetComponent<Image>().sprite = GameManager.instance.shipFleet.list[index].spriteZ;
 
         playerUI.Find("Speed Stat/Value").GetComponent<Text>().text = GameManager.instance.shipFleet.list[index].speed.ToString();
-        playerUI.Find("Attack Stat/Value").GetComponent<Text>().text = GameManager.instance.shipFleet.list[index].ToString();
-        playerUI.Find("Health Stat/Value").GetComponent<Text>().text = GameManager.instance.shipFleet.list[index].ToString();
+        playerUI.Find("Attack Stat/Value").GetComponent<Text>().text = GameManager.instance.shipFleet.list[index].attack.ToString();
+        playerUI.Find("Health Stat/Value").GetComponent<Text>().text = GameManager.instance.shipFleet.list[index].health.ToString();
     }
 
     public void oneRightButtonClick()
