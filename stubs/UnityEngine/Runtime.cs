@@ -184,6 +184,8 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static event Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
+        // A restart of the game drops every handler the old run's scripts added.
+        static SceneManager() { Host.OnReset += () => sceneLoaded = null; }
         public static int sceneCountInBuildSettings => Engine.scenes.Count;
         public static Scene GetActiveScene() => new Scene { buildIndex = Engine.activeScene };
 
