@@ -144,7 +144,7 @@ public class GravityWeapon : MonoBehaviour, IWeapon
         pickupObject.transform.parent = transform;
         // Duration runs from 0.5 to 1.2 s, clamped: a magnitude of 250 gives 250/500 = 0.5, so
         // 0.85 s.
-        float duration = Mathf.Lerp(0.5f, 1.2f, transform.localPosition.magnitude / distance);
+        float duration = Mathf.Lerp(0.5f, 1.2f, pickupObject.transform.localPosition.magnitude / distance);
         while(time < duration)
         {
             // Lerping from the current position by a growing fraction eases the pull out toward

@@ -416,10 +416,9 @@ public class LaserGun : MonoBehaviour, IWeapon
             {
                 // Unlimited cast distance along the aim direction, so anything in the swept circle
                 // ahead can be hit.
-                Physics2D.CircleCastNonAlloc(ship.laserSpawnPoint.position, chargeShotDamageRadius, ship.laserSpawnPoint.up, chargeShotHits, float.MaxValue);
-                // The whole array is walked, so the null collider check skips slots left unfilled
-                // by this cast.
-                for (int i = 0; i < chargeShotHits.Length; i++)
+                int hitCount = Physics2D.CircleCastNonAlloc(ship.laserSpawnPoint.position, chargeShotDamageRadius, ship.laserSpawnPoint.up, chargeShotHits, float.MaxValue);
+                // Only this cast's hits are walked: slots past the count keep an earlier cast's hits.
+                for (int i = 0; i < hitCount; i++)
                 {
                     if (chargeShotHits[i].collider != null)
                     {
@@ -444,9 +443,9 @@ public class LaserGun : MonoBehaviour, IWeapon
                         // Server is the only entity allowed to deal damage
                         if (networkPlayer == null || networkPlayer.isServer)
                         {
-                            // The cast can hit the firing ship, so excluding this object's own
+                            // The cast can hit the firing ship, so excluding the ship's own
                             // IDamageable stops self-damage.
-                            if (otherDamageable != null && otherDamageable != GetComponent<IDamageable>())
+                            if (otherDamageable != null && otherDamageable != (IDamageable)ship)
                             {
                                 otherDamageable.TakeDamage(impactDamage);
                             }

@@ -53,11 +53,10 @@ public class MomentumGun : MonoBehaviour, IWeapon
         {
             // The hit buffer holds five entries, so at most five targets are struck per blast and
             // the rest are ignored.
-            Physics2D.CircleCastNonAlloc(ship.laserSpawnPoint.position, chargeShotDamageRadius, ship.laserSpawnPoint.up, chargeShotHits, float.MaxValue);
+            int hitCount = Physics2D.CircleCastNonAlloc(ship.laserSpawnPoint.position, chargeShotDamageRadius, ship.laserSpawnPoint.up, chargeShotHits, float.MaxValue);
 
-            // Slots past the hit count keep results from an earlier cast, so a stale collider can
-            // be hit again.
-            for (int i = 0; i < chargeShotHits.Length; i++)
+            // Only this cast's hits are walked: slots past the count keep an earlier cast's hits.
+            for (int i = 0; i < hitCount; i++)
             {
                 if (chargeShotHits[i].collider != null)
                 {

@@ -107,9 +107,9 @@ public class PlasmaMineLauncher : MonoBehaviour, IWeapon
                 yield break;
             }
 
-            Physics2D.CircleCastNonAlloc(plasmaMine.transform.position, explosionDamageRadius, plasmaMine.transform.up, explosionHits, float.MaxValue);
+            int hitCount = Physics2D.CircleCastNonAlloc(plasmaMine.transform.position, explosionDamageRadius, plasmaMine.transform.up, explosionHits, float.MaxValue);
 
-            for (int i = 0; i < explosionHits.Length; i++)
+            for (int i = 0; i < hitCount; i++)
             {
                 if (explosionHits[i].collider != null)
                 {
