@@ -56,7 +56,7 @@ public class CustomPitchShifter : MonoBehaviour
             data[i + 1] = data[i];
          // Wrapping keeps the phase small, so the float sine stays precise over long playback.
          if (phase > (2 * Mathf.PI))
-            phase = 0;
+            phase -= 2 * Mathf.PI;
       }
    }
 }
