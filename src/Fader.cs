@@ -32,13 +32,13 @@ public class Fader : MonoBehaviour
          if (component != this && component != target)
             component.enabled = true;
       }
+      // Stops any earlier fade so two coroutines do not fight over the colour.
+      StopAllCoroutines();
       if (Mathf.Approximately(duration, 0))
       {
          SetColor(startColor);
          return;
       }
-      // Stops any earlier fade so two coroutines do not fight over the colour.
-      StopAllCoroutines();
       StartCoroutine(FadeInCoroutine(duration));
    }
    /// <summary>
@@ -54,13 +54,13 @@ public class Fader : MonoBehaviour
          if (component != this  && component != target)
             component.enabled = false;
       }
+      StopAllCoroutines();
       if (Mathf.Approximately(duration, 0))
       {
          // Color.clear is transparent black, so a fade-out also moves RGB toward black.
          SetColor(Color.clear);
          return;
       }
-      StopAllCoroutines();
       StartCoroutine(FadeOutCoroutine(duration));
    }
 
@@ -96,12 +96,11 @@ public class Fader : MonoBehaviour
       float timeElapsed = 0;
       while (timeElapsed < duration)
       {
-         // The loop exits once time runs out, so the last colour set is at a fraction just below
-         // 1.
          SetColor(Color.Lerp(startColor, Color.clear, timeElapsed/duration));
          timeElapsed += Time.deltaTime;
          yield return null;
       }
+      SetColor(Color.clear);
    }
    
    private IEnumerator FadeInCoroutine(float duration)
@@ -113,5 +112,6 @@ public class Fader : MonoBehaviour
          timeElapsed += Time.deltaTime;
          yield return null;
       }
+      SetColor(startColor);
    }
 }

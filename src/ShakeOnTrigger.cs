@@ -14,8 +14,8 @@ public class ShakeOnTrigger : MonoBehaviour {
     // when the player is not in the trigger
     _shakeInstance.StartFadeOut(0);
 
-    // When the FadeOutTime is done the instance will be deleted
-    _shakeInstance.DeleteOnInactive = true;
+    // Kept when inactive, so the trigger can fade it in again
+    _shakeInstance.DeleteOnInactive = false;
   }
 
   void OnTriggerEnter(Collider c) {

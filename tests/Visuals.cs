@@ -2,19 +2,19 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>Builders for visual parts as their prefabs hold them: particle colours, a player ship, its bars.</summary>
+/// <summary>Builders for visual parts as their prefabs hold them: particle colours, a player ship and its bars.</summary>
 public static class Visuals
 {
-    /// <summary>A particle system with the SetParticleSystemColor that recolours its start and trail colours.</summary>
+    /// <summary>A particle system whose SetParticleSystemColor recolours its start and trail colours.</summary>
     public static SetParticleSystemColor Particles(string name, Transform parent = null)
     {
         GameObject go = Boot.Obj(name, parent, true, typeof(ParticleSystem));
-        Type type = typeof(SetParticleSystemColor).GetNestedType("SystemConfiguration", System.Reflection.BindingFlags.NonPublic);
-        object config = Activator.CreateInstance(type);
-        type.GetField("ps").SetValue(config, go.GetComponent<ParticleSystem>());
-        type.GetField("setMainStartColor").SetValue(config, true);
-        type.GetField("setTrailColor").SetValue(config, true);
-        Array configs = Array.CreateInstance(type, 1);
+        Type t = typeof(SetParticleSystemColor).GetNestedType("SystemConfiguration", System.Reflection.BindingFlags.NonPublic);
+        object config = Activator.CreateInstance(t);
+        t.GetField("ps").SetValue(config, go.GetComponent<ParticleSystem>());
+        t.GetField("setMainStartColor").SetValue(config, true);
+        t.GetField("setTrailColor").SetValue(config, true);
+        Array configs = Array.CreateInstance(t, 1);
         configs.SetValue(config, 0);
         return go.AddComponent<SetParticleSystemColor>().Set("configurations", configs);
     }
@@ -28,7 +28,7 @@ public static class Visuals
             .Set("chargingVFXPrefab", vfx).Set("chargedVFXPrefab", vfx).Set("chargeShotVFXPrefab", vfx).gameObject);
     }
 
-    /// <summary>A player ship with the children SpaceShip looks up and three sprites; wrap in Host.Build or Host.Prefab.</summary>
+    /// <summary>A player ship with the children SpaceShip looks up; wrap in Host.Build or Host.Prefab.</summary>
     public static SpaceShip Ship(GameObject weaponPrefab, Transform parent = null)
     {
         GameObject ship = Boot.Obj("Ship", parent, true, typeof(Rigidbody2D), typeof(CircleCollider2D));
@@ -42,14 +42,11 @@ public static class Visuals
         return ship.AddComponent<SpaceShip>().Set("weaponPrefab", weaponPrefab);
     }
 
-    /// <summary>The ship's health and ammo bars (ShipUI/Bar/...) under a ship.</summary>
+    /// <summary>The ship's bars: ShipUI/Bar/{Ammo, Remaining Ammo, Remaining Health}.</summary>
     public static ShipUI Bars(Transform ship, bool hide = false)
     {
-        GameObject ui = Boot.Obj("ShipUI", ship, true, typeof(RectTransform));
-        Transform bar = Boot.Obj("Bar", ui.transform, true, typeof(RectTransform)).transform;
-        Boot.UIElement<Image>("Ammo", bar);
-        Boot.UIElement<Image>("Remaining Ammo", bar);
-        Boot.UIElement<Image>("Remaining Health", bar);
-        return ui.AddComponent<ShipUI>().Set("hide", hide);
+        Transform bar = Boot.Obj("Bar", Boot.Obj("ShipUI", ship, true, typeof(RectTransform)).transform, true, typeof(RectTransform)).transform;
+        foreach (string name in new[] { "Ammo", "Remaining Ammo", "Remaining Health" }) Boot.UIElement<Image>(name, bar);
+        return bar.parent.gameObject.AddComponent<ShipUI>().Set("hide", hide);
     }
 }

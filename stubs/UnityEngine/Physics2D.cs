@@ -16,7 +16,8 @@ namespace UnityEngine
         public Vector2 position { get => transform.position; set => transform.position = value; }
         public float rotation { get => transform.eulerAngles.z; set => transform.rotation = Quaternion.Euler(0, 0, value); }
 
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) { }
+        // A force changes the velocity over one physics step, an impulse at once; both divided by mass.
+        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) { if (!isKinematic) velocity += force / mass * (mode == ForceMode2D.Force ? Time.fixedDeltaTime : 1); }
         public void AddRelativeForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) { }
         public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force) { }
         public void MoveRotation(float angle) { }
