@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -9,17 +8,15 @@ public class SoundTests : GameTest
     [Fact]
     public void SoundsGetTheirSourcesSongsShuffleAndOptionsMute()
     {
-        var orders = new HashSet<string>();
-        for (int seed = 0; seed < 12; seed++)
+        string[] orders = Enumerable.Range(0, 12).Select(seed =>
         {
             Boot.Game();
             Random.InitState(seed);
             Host.Frames(1);
-            var songs = (string[])AudioManager.instance.Get("songs");
-            Assert.Equal(Boot.Songs, songs.OrderBy(s => s));
-            orders.Add(string.Join(",", songs));
-        }
-        Assert.Equal(6, orders.Count);
+            return string.Join(",", (string[])AudioManager.instance.Get("songs"));
+        }).Distinct().ToArray();
+        Assert.Equal(6, orders.Length);
+        Assert.All(orders, o => Assert.Equal(Boot.Songs, o.Split(',').OrderBy(s => s)));
         AudioManager a = AudioManager.instance;
         HomeUI home = Find<HomeUI>();
         Assert.Equal(a.sounds.Length, a.sounds.Select(s => s.source).Distinct().Count());
