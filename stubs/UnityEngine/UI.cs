@@ -32,7 +32,9 @@ namespace UnityEngine.UI
         public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
         public Type type;
-        public float fillAmount = 1;
+        [SerializeField] float m_FillAmount = 1;
+        /// <summary>Kept within 0..1, as the engine does.</summary>
+        public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
         public bool preserveAspect;
     }
 
