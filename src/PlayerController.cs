@@ -121,7 +121,7 @@ public class PlayerController : MonoBehaviour
         // Fails if Init never found a ship, because there is no null check here.
         playerSpaceShip.ResetShip();
 
-        boostButtonHeld = false;
+        ResetController();
     }
 
     public void ActivateController()
