@@ -239,6 +239,8 @@ namespace UnityEngine.Analytics
     {
         /// <summary>The events recorded; nothing is sent.</summary>
         public static readonly List<string> recorded = new List<string>();
+        // A restart of the game starts with none recorded.
+        static AnalyticsEvent() { Host.OnReset += recorded.Clear; }
         public static AnalyticsResult LevelComplete(int levelIndex, IDictionary<string, object> eventData = null)
         {
             recorded.Add("level_complete " + levelIndex);
