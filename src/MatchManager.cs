@@ -204,7 +204,7 @@ public class MatchManager : NetworkBehaviour
         SetControllersIsActive(false);
 
         Color originalColor = Singleton<GameManager>.instance.color;
-        Color winnerColor = hasOneDied ? Color.red : Color.green;
+        Color winnerColor = hasOneDied == isServer ? Color.red : Color.green;
 
         // Starting false makes the first flash the winner colour; seven steps give four winner and
         // three original frames over 2.1s.

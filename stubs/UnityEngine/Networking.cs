@@ -7,6 +7,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine.Networking
@@ -281,22 +282,31 @@ namespace UnityEngine.Networking
         public virtual void ServerChangeScene(string newSceneName)
         {
             if (string.IsNullOrEmpty(newSceneName)) { Debug.LogError("ServerChangeScene empty scene name"); return; }
-            changingTo = newSceneName;
-            SceneManager.LoadScene(newSceneName);
+            ChangeScene(newSceneName);
         }
 
-        // After a scene loads while the server runs, its NetworkBehaviours are spawned; after
-        // ServerChangeScene to the play scene each connection gets its game player.
+        // The server's change, or on a client the change its server tells it of.
+        internal void ChangeScene(string sceneName)
+        {
+            changingTo = sceneName;
+            SceneManager.LoadScene(sceneName);
+        }
+
+        // After a scene loads while the server runs or the client is connected, its NetworkBehaviours
+        // are spawned; after a change to the play scene each connection gets its game player (on a
+        // client: the server's spawns, the other phone's player and its own).
         void OnLevelWasLoaded(int level)
         {
-            if (!NetworkServer.active || session != this) return;
+            if (session != this || !NetworkServer.active && (client == null || !client.isConnected)) return;
             foreach (GameObject go in FindObjectsOfType<NetworkBehaviour>().Where(b => !b.spawned).Select(b => b.gameObject).Distinct().ToArray())
                 NetworkServer.Setup(go, null, false);
             string scene = SceneManager.GetActiveScene().name;
             if (scene != changingTo) return;
             changingTo = null;
-            if (this is NetworkLobbyManager lobby && scene == lobby.playScene)
+            if (!(this is NetworkLobbyManager lobby) || scene != lobby.playScene) return;
+            if (NetworkServer.active)
                 foreach (NetworkConnection conn in NetworkServer.connections.ToArray()) AddPlayer(conn, lobby.gamePlayerPrefab, conn.connectionId == 0);
+            else { AddPlayer(client.connection, lobby.gamePlayerPrefab, false); AddPlayer(null, lobby.gamePlayerPrefab, true); }
         }
 
         internal GameObject AddPlayer(NetworkConnection conn, GameObject prefab, bool mine)
@@ -415,7 +425,9 @@ namespace UnityEngine.Networking
     /// phone's StartClient to its address connects, as connection 1) or joins this phone's host
     /// (as connection 1, its lobby player spawned); it sends messages and keeps those it receives,
     /// readies its lobby player, and leaves. Link is this phone's connection to it, Player its
-    /// player object here: a [Command] on it is a plain call (no weaver).
+    /// player object here. Joined, it sends [Command]s for its player object to this phone's server;
+    /// hosting, it changes this phone to the play scene, calls [ClientRpc]s and updates [SyncVar]s
+    /// on this phone's objects. With no weaver, each runs here as a plain call.
     /// </summary>
     public static class OtherPhone
     {
@@ -472,6 +484,37 @@ namespace UnityEngine.Networking
             if (lobbyPlayer == null) return;
             lobbyPlayer.readyToBegin = true;
             if (NetworkServer.active) (NetworkManager.session as NetworkLobbyManager)?.CheckReadyToBegin();
+            // Hosting, it changes to the play scene once this phone's lobby player is ready too.
+            else if (Hosting && NetworkManager.session is NetworkLobbyManager lobby && Object.FindObjectsOfType<NetworkLobbyPlayer>().All(p => p.readyToBegin))
+                lobby.ChangeScene(lobby.playScene);
+        }
+
+        const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        static bool Call<TAttribute>(NetworkBehaviour on, string method, object[] args) where TAttribute : Attribute
+        {
+            MethodInfo m = on.GetType().GetMethod(method, Members);
+            if (m?.GetCustomAttribute<TAttribute>() == null) return false;
+            m.Invoke(on, args);
+            return true;
+        }
+
+        /// <summary>Joined, it sends a [Command] for its player object: this phone's server runs it.</summary>
+        public static bool Command(string method, params object[] args)
+            => NetworkServer.active && Player != null && Player.GetComponents<NetworkBehaviour>().Any(b => Call<CommandAttribute>(b, method, args));
+
+        /// <summary>Hosting, it calls a [ClientRpc] on an object: this phone's client runs it.</summary>
+        public static bool Rpc(NetworkBehaviour on, string method, params object[] args) => Hosting && Connected && Call<ClientRpcAttribute>(on, method, args);
+
+        /// <summary>Hosting, its update of an object's [SyncVar]: the hook gets the new value when there is one, else the field.</summary>
+        public static bool Sync(NetworkBehaviour on, string field, object value)
+        {
+            FieldInfo f = on.GetType().GetField(field, Members);
+            SyncVarAttribute sync = f?.GetCustomAttribute<SyncVarAttribute>();
+            if (!Hosting || !Connected || sync == null) return false;
+            if (sync.hook != null) on.GetType().GetMethod(sync.hook, Members).Invoke(on, new[] { value });
+            else f.SetValue(on, value);
+            return true;
         }
 
         /// <summary>Stops hosting and disconnects: this phone's server or client sees it go.</summary>
