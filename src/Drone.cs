@@ -82,6 +82,9 @@ public class Drone : MonoBehaviour, IDamageable
         // Zero damage only repaints the health indicators in the new colours and never plays the
         // hit sound.
         TakeDamage(0);
+
+        if (OnActivate != null)
+            OnActivate();
     }
 
     private void OnCollisionEnter2D(Collision2D collision)

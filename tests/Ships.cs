@@ -9,7 +9,7 @@ using UnityStandardAssets.CrossPlatformInput;
 /// A ship is a circle of radius 10, its muzzle (LaserSpawnPoint) 16 ahead.</summary>
 public static class Ships
 {
-    static GameObject Child(GameObject parent, string name, float y = 0, params Type[] parts)
+    public static GameObject Child(GameObject parent, string name, float y = 0, params Type[] parts)
     {
         GameObject go = Boot.Obj(name, parent.transform, true, parts);
         go.transform.localPosition = new Vector3(0, y);
@@ -33,14 +33,14 @@ public static class Ships
         return go;
     }
 
-    static T Body<T>(GameObject go, float mass, float drag = 0) where T : Collider2D
+    public static T Body<T>(GameObject go, float mass, float drag = 0) where T : Collider2D
     {
         Rigidbody2D rb = go.AddComponent<Rigidbody2D>();
         rb.mass = mass; rb.drag = drag;
         return go.AddComponent<T>();
     }
 
-    static GameObject Prefab<T>(string name, Action<GameObject> parts, params (string field, object value)[] fields) where T : Component => Host.Prefab(() =>
+    public static GameObject Prefab<T>(string name, Action<GameObject> parts, params (string field, object value)[] fields) where T : Component => Host.Prefab(() =>
     {
         var go = new GameObject(name);
         parts?.Invoke(go);
@@ -132,15 +132,16 @@ public static class Ships
     public static void Release() { CrossPlatformInputManager.SetButtonUp("AttackP1"); Host.Frames(3); }
     public static void Tap() { Press(); Release(); }
 
-    /// <summary>The arena's four walls (boxes on the Obstacle layer), their inner faces half away from the centre.</summary>
-    public static void Walls(float half)
+    /// <summary>The arena's four walls (boxes on the Obstacle layer), their inner faces half away from the centre;
+    /// thick 0 makes them edges.</summary>
+    public static void Walls(float half, float thick = 20)
     {
         foreach (Vector2 d in new[] { Vector2.up, Vector2.down, Vector2.left, Vector2.right })
         {
             GameObject wall = Boot.Obj("Wall");
             wall.layer = LayerMask.NameToLayer("Obstacle");
-            wall.transform.position = d * (half + 10);
-            wall.AddComponent<BoxCollider2D>().size = d.x == 0 ? new Vector2(2 * half + 40, 20) : new Vector2(20, 2 * half + 40);
+            wall.transform.position = d * (half + thick / 2);
+            wall.AddComponent<BoxCollider2D>().size = d.x == 0 ? new Vector2(2 * half + 2 * thick, thick) : new Vector2(thick, 2 * half + 2 * thick);
         }
     }
 
@@ -154,15 +155,19 @@ public static class Ships
             game.trainer = Boot.Obj("Trainer", null, false).AddComponent<Trainer>();
             game.trainer.droneSpawner = Boot.Obj("DroneSpawner", null, false).AddComponent<DroneSpawner>();
         }
-        GameObject vfx = Effect("DroneExplosion", true), prefab = Prefab<Drone>("Drone", go =>
-        {
-            GameObject lights = Child(Child(go, "GFX"), "HealthIndicators");
-            Child(lights, "A", 0, typeof(SpriteRenderer));
-            Child(lights, "B", 0, typeof(SpriteRenderer));
-            go.AddComponent<CircleCollider2D>().radius = 5;
-        }, ("minMaxVelocity", new Vector2(50, 50)), ("minMaxHealth", new Vector2(10, 10)), ("destructionVFX", vfx));
-        Drone drone = UnityEngine.Object.Instantiate(prefab, at, Quaternion.identity).GetComponent<Drone>();
+        Drone drone = UnityEngine.Object.Instantiate(DronePrefab(null, new Vector2(50, 50), new Vector2(10, 10)), at, Quaternion.identity).GetComponent<Drone>();
         drone.Init();
         return drone;
     }
+
+    /// <summary>A drone prefab: Drone with "GFX" and two health lights under "GFX/HealthIndicators", a circle of
+    /// radius 5 with a body, speed and health ranges (min, max); kind adds its movement script and weapon.</summary>
+    public static GameObject DronePrefab(Action<GameObject> kind, Vector2 speed, Vector2 health) => Prefab<Drone>("Drone", go =>
+    {
+        GameObject lights = Child(Child(go, "GFX"), "HealthIndicators");
+        Child(lights, "A", 0, typeof(SpriteRenderer));
+        Child(lights, "B", 0, typeof(SpriteRenderer));
+        Body<CircleCollider2D>(go, 1).radius = 5;
+        kind?.Invoke(go);
+    }, ("minMaxVelocity", speed), ("minMaxHealth", health), ("destructionVFX", Effect("DroneExplosion", true)));
 }
