@@ -47,6 +47,7 @@ public partial class DroneWave : MonoBehaviour
         {
             drones[i].transform.SetPositionAndRotation(spawnPoints[i].pos, spawnPoints[i].rot);
             drones[i].gameObject.SetActive(true);
+            drones[i].Init();
         }
 
         dronesDestroyed = 0;

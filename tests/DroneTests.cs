@@ -56,6 +56,16 @@ public class DroneTests : GameTest
         if (shots == 8) Assert.False(target.gameObject.activeSelf);
     }
 
+    /// <summary>Flies up a moment for room, then turns the ship to the target.</summary>
+    void Aim(Component target)
+    {
+        Toward(ship, ship.transform.position + Vector3.up);
+        Host.Seconds(0.15f);
+        Toward(ship, target.transform.position);
+        Host.Frames(2);
+        Stick(0, 0);
+    }
+
     [Fact]
     public void TheDroneExerciseSpawnsEachEntryInTurnWaitsForTheKillsItNeedsAndCountsEveryKill()
     {
@@ -199,6 +209,132 @@ public class DroneTests : GameTest
         Host.Frames(60);
         Watch();
         Assert.Equal(fired, shots.Count);   // nothing in sight, no fire
+        NoErrors();
+    }
+
+    [Fact]
+    public void TheMegaDroneFliesInShakesTheCameraAlternatesBulletsAndRamsAndTakesOneHitAFrame()
+    {
+        Open(() => Drones.Exercise((0, T.megaDrone, false)));
+        Transform cam = Find<EZCameraShake.CameraShaker>().transform;
+        Begin();
+        MegaDrone mega = Find<MegaDrone>();
+        Random.InitState(1);   // a draw that opens with the bullets
+        GameObject[] parts = (GameObject[])mega.Get("droneParts");
+        Collider2D[] colliders = mega.GetComponentsInChildren<Collider2D>();
+        GameObject gun = mega.GetComponentInChildren<MegaDroneWeapon>(true).gameObject;
+        Assert.True(parts.Select((p, i) => Vector2.Distance(p.transform.position, Drones.Points[i])).Max() < 5 && cam.localPosition == Vector3.zero);
+        Host.Seconds(1.9f);
+        Assert.True(colliders.All(c => !c.enabled) && !Playing("MegaDroneEntry"));
+        Assert.True(Host.Until(() => colliders[0].enabled, 1.2f));
+        Assert.True(colliders.All(c => c.enabled) && parts.All(p => p.transform.position == mega.transform.position) && Playing("MegaDroneEntry"));
+        // The camera shakes and settles; the bullets come after 1 s, for 6-8 s, then the rams.
+        float active = Time.time, shake = 0;
+        var shots = new List<(DroneLaser l, float time)>();
+        Assert.True(Host.Until(() =>
+        {
+            foreach (var l in FindAll<DroneLaser>()) if (!shots.Any(s => s.l == l)) shots.Add((l, Time.time));
+            shake = Mathf.Max(shake, cam.localPosition.magnitude);
+            return !gun.activeSelf && Time.time > active + 2;
+        }, 10));
+        float bullets = Time.time - active - 1;
+        var gaps = shots.Zip(shots.Skip(1), (a, b) => (float)System.Math.Round(b.time - a.time, 2)).Distinct();
+        Assert.True(bullets > 6 && bullets < 8.1f && shake > 2 && cam.localPosition == Vector3.zero && shots.Count > 3 * bullets && gaps.Count() > 5 && shots.All(s => s.l == null || s.l.GetComponent<SpriteRenderer>().color == mega.defaultColor));
+        Assert.True(Host.Until(() => !ship.isActive, 6));
+        Assert.True(!mega.gameObject.activeSelf && Playing("MegaDroneExplosion") && GameObject.Find("MegaExplosion(Clone)") && Fill == 0);
+
+        // Shot down: a charged shot hits it in several places but counts once.
+        Host.Seconds(2.1f);
+        Begin();
+        Assert.True(Host.Until(() => mega.gameObject.activeSelf, 1) && Host.Until(() => colliders[0].enabled, 4));
+        Aim(mega);
+        Press();
+        Host.Seconds(2.6f);
+        Release();
+        Host.Seconds(0.2f);
+        Assert.Equal(20f, (float)mega.Get("currentHealth"), 3);
+        Assert.Equal(Color.Lerp(Color.grey, mega.defaultColor, 0.4f), parts[0].GetComponent<SpriteRenderer>().color);
+        Tap();
+        Assert.True(Host.Until(() => Done, 2));
+        Assert.True(Fill == 1 && !mega.gameObject.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void TheSecondMegaDroneSwitchesLaserPairsThenPulsesItsPartsAndAFullLaserKillsTheShip()
+    {
+        Open(() => Drones.Exercise((0, T.megaDrone2, false)));
+        Transform cam = Find<EZCameraShake.CameraShaker>().transform;
+        Begin();
+        MegaDrone2 mega = Find<MegaDrone2>();
+        Random.InitState(1);   // a draw that opens with the pairs and turns back
+        MegaDrone2Part[] parts = mega.GetComponentsInChildren<MegaDrone2Part>();
+        LineRenderer[] beams = parts.Select(p => p.GetComponentInChildren<LineRenderer>()).ToArray();
+        Collider2D[] colliders = mega.GetComponentsInChildren<Collider2D>();
+        float max = (float)mega.Get("maxHealth");
+        Assert.True(max >= 30 && max <= 50 && parts[0].GetComponent<SpriteRenderer>().color == Colors.Blue);
+        Assert.True(parts.Select((p, i) => Vector2.Distance(p.transform.position, Drones.Points[i])).Max() < 5 && colliders.All(c => !c.enabled));
+        Assert.True(Host.Until(() => colliders.All(c => c.enabled), 3.2f));
+        Host.Seconds(0.2f);
+        Assert.True(cam.localPosition.magnitude > 1);
+        float turned = mega.transform.eulerAngles.z;
+        Assert.True(Host.Until(() => beams[1].enabled, 1));
+        // Parts 1 and 3 grow their lasers over 1 s, then 0 and 2 take over; meanwhile it turns back.
+        Assert.True(beams[3].enabled && !beams[0].enabled && !beams[2].enabled && !(bool)parts[1].Get("isLaserActive"));
+        Host.Seconds(1.1f);
+        Assert.True((bool)parts[1].Get("isLaserActive") && Mathf.Round(Vector3.Distance(beams[1].GetPosition(0), beams[1].GetPosition(1))) == 350);
+        Assert.True(Host.Until(() => beams[0].enabled && beams[2].enabled && !beams[1].enabled && !beams[3].enabled, 1));
+        Assert.True(mega.transform.eulerAngles.z < turned);
+        // Then every laser on with the parts pulsing between 40 and 50 out, until a full laser crosses the ship.
+        float near = 100, far = 0;
+        Assert.True(Host.Until(() =>
+        {
+            float d = parts[0].transform.localPosition.magnitude;
+            if (beams.All(b => b.enabled)) { near = Mathf.Min(near, d); far = Mathf.Max(far, d); }
+            return !ship.isActive;
+        }, 8));
+        Assert.True(near < 41 && far > 49 && far <= 50 && Fill == 0 && mega.gameObject.activeSelf);
+
+        Host.Seconds(2.1f);
+        Assert.False(mega.gameObject.activeSelf);
+        // Charged while it flies in (its shot passes through), released when it can be hit; lights end red.
+        Begin();
+        Aim(mega);
+        Press();
+        Assert.True(Host.Until(() => colliders[0].enabled, 3));
+        Release();
+        for (int i = 0; i < 8 && !Done; i++) { Tap(); Host.Seconds(0.2f); }
+        Assert.True(Done && Fill == 1 && !mega.gameObject.activeSelf && parts[0].GetComponent<SpriteRenderer>().color == Colors.Red);
+        NoErrors();
+    }
+
+    [Fact]
+    public void TheShootingExerciseActivatesItsWavesInTurnAtTheirPlacesAndClearsUpAfterTheLast()
+    {
+        Open(() => Drones.Shooting(new[] { (Drones.Follow(), new Vector2(0, 190)), (Drones.Circler(new Vector2(-100, 150), 8), new Vector2(-100, 150)) },
+            new[] { (Drones.Circler(new Vector2(100, -100), 8), new Vector2(100, -100)) }));
+        Drone[] drones = Find<ShootingExercise>().GetComponentsInChildren<Drone>(true);
+        Assert.True(drones.All(d => !d.gameObject.activeSelf));
+        Begin();
+        Assert.True(drones[0].gameObject.activeSelf && drones[1].gameObject.activeSelf && !drones[2].gameObject.activeSelf);
+        // A rammed ship: the wave comes back to its places.
+        Assert.True(Host.Until(() => !ship.isActive, 10));
+        Host.Seconds(2.1f);
+        Begin();
+        Assert.Equal(new Vector3(0, 190), drones[0].transform.position);
+        Shoot(drones[0]);
+        Shoot(drones[1]);
+        Host.Frames(1);
+        Drone x = drones[2];
+        Assert.True(x.gameObject.activeSelf);
+        var seen = new HashSet<Vector3>();
+        for (int i = 0; i < 10; i++) { Host.Frames(3); seen.Add(x.transform.position); Assert.Equal(8, Vector2.Distance(x.transform.position, new Vector2(100, -100)), 3); }
+        Assert.Equal(10, seen.Count);
+        GameObject bullet = Boot.Obj("DroneLaser");
+        bullet.tag = "DroneProjectile";
+        Shoot(x);
+        Assert.True(Host.Until(() => Done, 2));
+        Assert.True(bullet == null);
         NoErrors();
     }
 }

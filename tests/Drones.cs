@@ -69,11 +69,11 @@ public static class Drones
         return go;
     });
 
-    /// <summary>Parts at its centre (their circles 35 out), two weapons firing outward from 50 up and down; health 40.</summary>
+    /// <summary>Parts at its centre (their circles 35 out), two weapons firing outward from 50 up and down; health 50.</summary>
     public static GameObject MegaDrone()
     {
         GameObject laser = Laser();
-        GameObject mega = Mega<MegaDrone>("MegaDrone", (p, i) => p.GetComponent<CircleCollider2D>().offset = Quaternion.Euler(0, 0, 90 * i) * Vector2.up * 35, ("maxHealth", 40f));
+        GameObject mega = Mega<MegaDrone>("MegaDrone", (p, i) => p.GetComponent<CircleCollider2D>().offset = Quaternion.Euler(0, 0, 90 * i) * Vector2.up * 35, ("maxHealth", 50f));
         foreach (float angle in new[] { 0f, 180f })
         {
             GameObject weapon = Obj("Weapon", mega.transform);
