@@ -178,10 +178,7 @@ public partial class MegaDrone : MonoBehaviour, IDamageable
 
 	private void Die()
 	{
-		if (this.droneSpawner.OnDroneDestroyed != null)
-		{
-			this.droneSpawner.OnDroneDestroyed();
-		}
+		this.droneSpawner.DroneDestroyed();
 		AudioManager.instance.Play("MegaDroneExplosion");
 		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.destructionVFXPrefab, base.transform.position, Quaternion.identity);
 		gameObject.GetComponent<SetParticleSystemColor>().SetColor(this.defaultColor);

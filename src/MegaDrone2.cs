@@ -182,10 +182,7 @@ public partial class MegaDrone2 : MonoBehaviour, IDamageable
 
 	private void Die()
 	{
-		if (this.droneSpawner.OnDroneDestroyed != null)
-		{
-			this.droneSpawner.OnDroneDestroyed();
-		}
+		this.droneSpawner.DroneDestroyed();
 		UnityEngine.Object.Destroy(UnityEngine.Object.Instantiate<GameObject>(this.destructionVFXPrefab, base.transform.position, Quaternion.identity), 3f);
 		base.gameObject.SetActive(false);
 		this.SetState(MegaDrone2.State.Inactive);
