@@ -13,7 +13,7 @@ public class DroneTests : GameTest
     TrainerUI ui;
     SpaceShip ship;
     Collider2D[] colliders;
-    readonly List<(Transform t, Vector2 at, float time, bool guarded)> spawned = new();
+    readonly List<(Drone d, Vector2 at, float time, bool guarded)> spawned = new();
     readonly List<(DroneLaser l, float time)> shots = new();
     float Fill => ((Image)ui.Get("progressBarFill")).fillAmount;
     bool Done => ((GameObject)ui.Get("nextBtn")).activeSelf;
@@ -23,6 +23,8 @@ public class DroneTests : GameTest
     static float Hp(Component d) => (float)d.Get("currentHealth");
     static Color Light(Component d) => d.GetComponentInChildren<SpriteRenderer>(true).color;
     static Color Hue(float shift, float value = 0) => GameManager.instance.GetColor(shift, value);
+    Vector3 At => ship.transform.position;
+    static bool In(Component c) => c.GetComponent<Collider2D>().enabled;
     void Watch() { foreach (var l in FindAll<DroneLaser>()) if (!shots.Any(s => s.l == l)) shots.Add((l, Time.time)); }
 
     /// <summary>The Exercise scene with this exercise opened and set up (Normal).</summary>
@@ -35,7 +37,7 @@ public class DroneTests : GameTest
         Play(3);
         ui = Find<TrainerUI>();
         ship = GameManager.instance.gameInstances.playerOneShip;
-        Spawner.OnDroneSpawned += t => spawned.Add((t, t.position, Time.time, t.GetComponent<Drone>().Invulnerability));
+        Spawner.OnDroneSpawned += t => spawned.Add((t.GetComponent<Drone>(), t.position, Time.time, t.GetComponent<Drone>().Invulnerability));
         Host.Seconds(0.3f);
     }
 
@@ -45,15 +47,15 @@ public class DroneTests : GameTest
     void Turn(Vector3 to) { Toward(ship, to); Host.Frames(2); Stick(0, 0); }
 
     /// <summary>Flies up a moment for room, then turns to the target (turning thrusts the ship).</summary>
-    void Aim(Component target) { Toward(ship, ship.transform.position + Vector3.up); Host.Seconds(0.15f); Turn(target.transform.position); }
+    void Aim(Component target) { Toward(ship, At + Vector3.up); Host.Seconds(0.15f); Turn(target.transform.position); }
 
     /// <summary>Once the drone is inside the arena, turns to it when 10 degrees off and fires until it is gone.</summary>
     void Shoot(Component d, int shots = 8)
     {
-        Assert.True(Host.Until(() => d.GetComponent<Collider2D>().enabled, 5));
+        Assert.True(Host.Until(() => In(d), 5));
         for (int i = 0; i < shots && On(d); i++)
         {
-            if (Vector2.Angle(ship.transform.up, d.transform.position - ship.transform.position) > 10) Turn(d.transform.position);
+            if (Vector2.Angle(ship.transform.up, d.transform.position - At) > 10) Turn(d.transform.position);
             Tap();
             Host.Seconds(0.2f);
         }
@@ -83,12 +85,12 @@ public class DroneTests : GameTest
         Open(() => Exercise(Points, (0.5f, T.follow, false), (0.5f, T.lite, false), (0, T.follow, true)));
         Begin();
         Host.Seconds(1.1f);
-        Assert.Equal(new[] { "FollowDrones", "LiteDrones" }, spawned.Select(s => s.t.parent.name));
+        Assert.Equal(new[] { "FollowDrones", "LiteDrones" }, spawned.Select(s => s.d.transform.parent.name));
         Assert.True(spawned.All(s => Points.Contains(s.at)) && spawned[0].at != spawned[1].at);
         Assert.Equal(0.5f, spawned[1].time - spawned[0].time, 1);
         // The reaper is readied invulnerable (for its burst); the predator's seek force is drawn within 50%.
-        float seek = (float)spawned[0].t.GetComponent<Predator>().Get("seekForce");
-        Assert.True(spawned[1].guarded && !spawned[1].t.GetComponent<Drone>().Invulnerability && !spawned[0].guarded && seek >= 50 && seek <= 150 && seek != 100);
+        float seek = (float)spawned[0].d.GetComponent<Predator>().Get("seekForce");
+        Assert.True(spawned[1].guarded && !spawned[1].d.Invulnerability && !spawned[0].guarded && seek >= 50 && seek <= 150 && seek != 100);
         ui.TogglePause();
         ui.RestartExercise();
         Host.Seconds(2);
@@ -97,16 +99,16 @@ public class DroneTests : GameTest
         spawned.Clear();
         Begin();
         Host.Seconds(1.1f);
-        Shoot(spawned[0].t);
+        Shoot(spawned[0].d);
         Assert.Equal(1 / 3f, Fill, 4);
         Host.Seconds(1);
         Assert.Equal(2, spawned.Count);   // the third waits for both
-        Shoot(spawned[1].t);
+        Shoot(spawned[1].d);
         Host.Frames(2);
         Assert.True(Fill > 0.66f && spawned.Count == 3 && spawned[1].at != spawned[2].at);
         GameObject ball = Boot.Obj("Ball"), mine = Boot.Obj("Mine");
         ball.tag = "GravityPickup"; mine.tag = "PlasmaMine";
-        Shoot(spawned[2].t);
+        Shoot(spawned[2].d);
         Assert.True(Host.Until(() => Done, 2) && Fill == 1 && ball == null && mine == null);
         NoErrors();
     }
@@ -117,11 +119,11 @@ public class DroneTests : GameTest
         Open(() => Exercise(Points, (0, T.follow, false), (0.5f, T.follow, false)));
         Begin();
         Assert.True(Host.Until(() => spawned.Count == 2, 2));
-        Drone d = spawned[0].t.GetComponent<Drone>(), rammer = spawned[1].t.GetComponent<Drone>();
+        Drone d = spawned[0].d, rammer = spawned[1].d;
         Assert.All(new[] { d, rammer }, x => Assert.True(x.MaxVelocity >= 40 && x.MaxVelocity <= 60 && Hp(x) >= 25 && Hp(x) <= 35 && Light(x) == Hue(0.02f)));
         Assert.True(d.MaxVelocity != rammer.MaxVelocity && Hp(d) != Hp(rammer));
         // Outside the walls it has no collider and flies through the wall.
-        Assert.True(!d.GetComponent<Collider2D>().enabled && !Playing("DroneEntry") && Host.Until(() => d.GetComponent<Collider2D>().enabled, 3));
+        Assert.True(!In(d) && !Playing("DroneEntry") && Host.Until(() => In(d), 3));
         Vector2 at = d.transform.position;
         Assert.True(Playing("DroneEntry") && Mathf.Abs(at.x) < 200 && Mathf.Abs(at.y) < 200 && (at - spawned[0].at).magnitude < 70);
 
@@ -151,14 +153,14 @@ public class DroneTests : GameTest
         void Pair()
         {
             Begin();
-            (low, high) = (spawned[^2].t.GetComponent<LinkDrone>(), spawned[^1].t.GetComponent<LinkDrone>());
+            (low, high) = (spawned[^2].d.GetComponent<LinkDrone>(), spawned[^1].d.GetComponent<LinkDrone>());
             if (low.transform.position.y > 0) (low, high) = (high, low);
             Assert.True(Host.Until(() => Beam(low).enabled, 10) && high.transform.position.y - low.transform.position.y < 250);
         }
         Pair();
         Assert.Equal(low.GetComponent<Drone>().defaultColorX, Beam(low).startColor);
         // Still growing (0.8 s): the ship lies on the drawn part and lives.
-        Assert.True(Host.Until(() => Beam(low).GetPosition(1).y > ship.transform.position.y + 10, 0.7f));
+        Assert.True(Host.Until(() => Beam(low).GetPosition(1).y > At.y + 10, 0.7f));
         Assert.True(ship.isActive && Beam(low).GetPosition(1).y < high.transform.position.y - 10);
         Assert.True(Host.Until(() => !ship.isActive, 0.3f) && Beam(low).GetPosition(1) == high.transform.position);
         Host.Seconds(2.1f);
@@ -176,11 +178,11 @@ public class DroneTests : GameTest
     {
         Open(() => Exercise(Points, (0, T.shooter, false)));
         Begin();
-        Drone d = spawned[0].t.GetComponent<Drone>();
+        Drone d = spawned[0].d;
         float near = 1000;
-        Assert.True(Host.Until(() => { Watch(); near = Mathf.Min(near, Vector2.Distance(d.transform.position, ship.transform.position)); return !ship.isActive; }, 6));
+        Assert.True(Host.Until(() => { Watch(); near = Mathf.Min(near, Vector2.Distance(d.transform.position, At)); return !ship.isActive; }, 6));
         // It closed in to within 175 and was backing off.
-        Assert.True(near < 175 && near > 140 && Vector2.Dot(d.GetComponent<Rigidbody2D>().velocity, d.transform.position - ship.transform.position) > 0);
+        Assert.True(near < 175 && near > 140 && Vector2.Dot(d.GetComponent<Rigidbody2D>().velocity, d.transform.position - At) > 0);
         float quiet = shots[0].time - spawned[0].time;
         Assert.True(quiet > 2.95f && quiet < 3.1f && shots.Count >= 2 && shots[0].l == null && Playing("DroneFire"));
         Assert.Equal(0.5f, shots[1].time - shots[0].time, 1);
