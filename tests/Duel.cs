@@ -23,8 +23,7 @@ public static class Duel
         GameObject prefab = Ships.Ship(Ships.LaserGun(), ship =>
         {
             ship.AddComponent<NetworkIdentity>(); ship.AddComponent<NetworkTransform>(); ship.AddComponent<NetworkPlayer>();
-            Transform bar = Boot.Obj("Bar", Boot.Obj("ShipUI", ship.transform, true, typeof(ShipUI)).transform).transform;
-            foreach (string part in new[] { "Remaining Health", "Ammo", "Remaining Ammo" }) Boot.UIElement<Image>(part, bar);
+            Visuals.Bars(ship.transform);
         });
         prefab.GetComponent<SpaceShip>().Set("maxHealth", 20f);
         return prefab;

@@ -19,7 +19,7 @@ public static class Ships
     /// <summary>A particle effect that SetParticleSystemColor recolours.</summary>
     public static GameObject Effect(string name, bool play = false) => Host.Prefab(() => AddEffect(new GameObject(name), play));
 
-    static GameObject AddEffect(GameObject go, bool play)
+    public static GameObject AddEffect(GameObject go, bool play)
     {
         ParticleSystem ps = go.AddComponent<ParticleSystem>();
         ps.playOnAwake = play;
@@ -27,6 +27,7 @@ public static class Ships
         object config = Activator.CreateInstance(t);
         t.GetField("ps").SetValue(config, ps);
         t.GetField("setMainStartColor").SetValue(config, true);
+        t.GetField("setTrailColor").SetValue(config, true);
         Array configs = Array.CreateInstance(t, 1);
         configs.SetValue(config, 0);
         go.AddComponent<SetParticleSystemColor>().Set("configurations", configs);

@@ -124,7 +124,7 @@ public class VisualTests : GameTest
     public void SetGlobalColorPaintsItsTargetsAndFollowsTheGameColour()
     {
         Boot.Game();
-        SetGlobalColor[] c = Host.Build(() => new[] { Boot.UIElement<Image>("Title", null).gameObject, Boot.Obj("Planet", null, true, typeof(SpriteRenderer)), Visuals.Particles("Stars").gameObject }
+        SetGlobalColor[] c = Host.Build(() => new[] { Boot.UIElement<Image>("Title", null).gameObject, Boot.Obj("Planet", null, true, typeof(SpriteRenderer)), Ships.AddEffect(new GameObject("Stars"), true) }
             .Select(g => g.AddComponent<SetGlobalColor>()).ToArray());
         c[0].alpha = 128;
         c[1].hueShift = 0.1f;
@@ -186,8 +186,8 @@ public class VisualTests : GameTest
     public void TheHealthBarColoursFillsAndBlinksWhenLowAndAHiddenBarStaysHidden()
     {
         Boot.Game();
-        GameObject gun = Visuals.LaserGun();
-        Func<bool, SpaceShip> make = hide => Host.Build(() => { SpaceShip s = Visuals.Ship(gun); Visuals.Bars(s.transform, hide); return s; });
+        GameObject gun = Ships.LaserGun();
+        Func<bool, SpaceShip> make = hide => Ships.Spawn(Ships.Ship(gun, s => Visuals.Bars(s.transform, hide)), Vector3.zero);
         GameManager.instance.matchSettings.mode = MatchSettings.Mode.Classic;
         SpaceShip ship = make(false);
         Host.Frames(1);
