@@ -209,13 +209,18 @@ public class DroneTests : GameTest
         Assert.True(shots.All(s => s.l == null || s.l.GetComponent<SpriteRenderer>().color == mega.defaultColor));
         Assert.True(Host.Until(() => !ship.isActive, 6) && !On(mega) && Playing("MegaDroneExplosion") && GameObject.Find("MegaExplosion(Clone)") && Fill == 0);
 
-        // A charged shot hits it in five places but counts once (the tap before it hit a part).
+        // A charged shot, released as a part turns to face the ship, hits it in five places but counts once (its tap went
+        // the other way); a tap on that part finishes it.
         Host.Seconds(2.1f);
         Begin();
         Assert.True(Host.Until(() => On(mega) && colliders[0].enabled, 4));
         Aim(mega);
+        Turn(2 * At - mega.transform.position);
         Press();
+        Turn(mega.transform.position);
         Host.Seconds(2.6f);
+        Vector3 Ahead(Collider2D c) => (Vector3)c.transform.TransformPoint(c.offset) - At;
+        Assert.True(Host.Until(() => colliders.Skip(1).Any(c => Vector3.Cross(Ahead(c), ship.transform.up).magnitude < 2 && Ahead(c).magnitude < Ahead(colliders[0]).magnitude), 7));
         Release();
         Host.Seconds(0.2f);
         Assert.Equal(20f, Hp(mega), 3);

@@ -186,13 +186,13 @@ public class WeaponTests : GameTest
         Assert.Equal(new[] { 1, 1, 1, 1, 0, 0 }, hits);
         Assert.True(crate.velocity.y > 10 && Plays("MomentumBlast") && ship.stopMovement && ship.GetVelocity().y < -150 && !Plays("MomentumCharged"));
 
-        // Charged again flying the other way, the blast meets nothing: the row is not hit again.
+        // Charged again flying diagonally away, the blast meets nothing (its own ship is behind it): the row is not hit again, the ship recoils.
         foreach (AimExerciseTarget t in targets) t.SetFocus();
-        Stick(0, -1);
+        Stick(1, -1);
         Host.Seconds(1.3f);
         Assert.True(Plays("MomentumCharged"));
         Tap();
-        Assert.True(ship.stopMovement && !Plays("MomentumCharged") && hits.Sum() == 4);
+        Assert.True(ship.stopMovement && !Plays("MomentumCharged") && hits.Sum() == 4 && Vector2.Dot(ship.GetVelocity(), ship.transform.up) < -150);
         NoErrors();
     }
 }

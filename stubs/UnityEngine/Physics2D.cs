@@ -93,7 +93,8 @@ namespace UnityEngine
             {
                 Vector2 m = o - q;
                 float b = Vector2.Dot(m, u), disc = b * b - (m.sqrMagnitude - R * R);
-                if (disc < 0) return false;
+                // Missed, or the corner lies behind the origin.
+                if (disc < 0 || b > 0) return false;
                 t0 = -b - Mathf.Sqrt(disc);
             }
             if (t0 > max) return false;
@@ -134,8 +135,9 @@ namespace UnityEngine
         public Collider2D collider { get; internal set; }
         public Collider2D otherCollider { get; internal set; }
         public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public GameObject gameObject => collider != null ? collider.gameObject : null;
-        public Transform transform => collider != null ? collider.transform : null;
+        /// <summary>The object of the body the hit collider is attached to; a collider without a body names itself.</summary>
+        public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider != null ? collider.gameObject : null;
+        public Transform transform => gameObject != null ? gameObject.transform : null;
         public Vector2 relativeVelocity { get; internal set; }
         internal ContactPoint2D[] contacts = new ContactPoint2D[0];
         public int GetContacts(ContactPoint2D[] results) { int n = Math.Min(results.Length, contacts.Length); Array.Copy(contacts, results, n); return n; }
