@@ -131,12 +131,17 @@ public class DuelTests : GameTest
         Host.Frames(1);
         Assert.True(Scene == "Home" && Playing("Back") && !NetworkServer.active);
 
-        Duel.Start();
-        Host.Until(() => Free);
-        OtherPhone.Leave();
-        Assert.Equal("connection lost", ((GameObject)UIHelper.instance.Get("notify")).GetComponentInChildren<Text>().text);
-        Host.Frames(1);
-        Assert.Equal("Home", Scene);
+        // Mid-round, hosting or joined (leaving as the client's latency check wakes): the notice and Home.
+        foreach (bool host in new[] { true, false })
+        {
+            Duel.Start(host);
+            Host.Until(() => Free);
+            Host.Frames(18);
+            OtherPhone.Leave();
+            Assert.Equal("connection lost", ((GameObject)UIHelper.instance.Get("notify")).GetComponentInChildren<Text>().text);
+            Host.Frames(1);
+            Assert.Equal("Home", Scene);
+        }
         NoErrors();
     }
 

@@ -136,9 +136,10 @@ namespace UnityEngine.Networking
             }
         }
 
-        internal static void DestroySpawned(Func<GameObject, bool> which)
+        // stopNow: they stop at once (deactivated) and go at the end of the frame.
+        internal static void DestroySpawned(Func<GameObject, bool> which, bool stopNow = false)
         {
-            foreach (GameObject go in spawned.Where(which).ToArray()) { Object.Destroy(go); spawned.Remove(go); }
+            foreach (GameObject go in spawned.Where(which).ToArray()) { if (stopNow && go != null) go.SetActive(false); Object.Destroy(go); spawned.Remove(go); }
         }
     }
 
@@ -256,7 +257,8 @@ namespace UnityEngine.Networking
             client.isConnected = connecting = false;
             client = null;
             isNetworkActive = NetworkServer.active;
-            NetworkServer.DestroySpawned(go => true);
+            // A stopped client takes its objects with it: nothing of the match runs without its connection.
+            NetworkServer.DestroySpawned(go => true, true);
         }
 
         public void StopServer()
