@@ -36,12 +36,6 @@ public class SetGlobalColor : MonoBehaviour {
     {
         color = GameManager.instance.color;
 
-        if (alpha > 0)
-        {
-            // e.g. alpha 128 gives 0.5.
-            color.a = alpha / 256f;
-        }
-
         if (hueShift > 0)
         {
             float h, s, b;
@@ -49,6 +43,12 @@ public class SetGlobalColor : MonoBehaviour {
             // Hue is not wrapped, so a shift that pushes h above 1 is passed to HSVToRGB as is.
             h += hueShift;
             color = Color.HSVToRGB(h, s, b);
+        }
+
+        if (alpha > 0)
+        {
+            // e.g. alpha 128 gives 0.5.
+            color.a = alpha / 256f;
         }
 
         // The colour is written to every supported target present on this object.

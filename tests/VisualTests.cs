@@ -126,15 +126,15 @@ public class VisualTests : GameTest
         Boot.Game();
         SetGlobalColor[] c = Host.Build(() => new[] { Boot.UIElement<Image>("Title", null).gameObject, Boot.Obj("Planet", null, true, typeof(SpriteRenderer)), Ships.AddEffect(new GameObject("Stars"), true) }
             .Select(g => g.AddComponent<SetGlobalColor>()).ToArray());
-        c[0].alpha = 128;
+        c[0].alpha = c[1].alpha = 128;
         c[1].hueShift = 0.1f;
         ParticleSystem ps = c[2].GetComponent<ParticleSystem>();
         for (int i = 0; i < 3; i++)
         {
             Host.Frames(1);
-            Color game = GameManager.instance.color;
+            Color game = GameManager.instance.color, hue = GameManager.instance.GetColor(0.1f);
             Assert.Equal(new Color(game.r, game.g, game.b, 0.5f), c[0].GetComponent<Image>().color);
-            Assert.Equal(GameManager.instance.GetColor(0.1f), c[1].GetComponent<SpriteRenderer>().color);
+            Assert.Equal(new Color(hue.r, hue.g, hue.b, 0.5f), c[1].GetComponent<SpriteRenderer>().color);
             Assert.Equal((game, game), (ps.main.startColor.color, ps.trails.colorOverLifetime.color));
             while (GameManager.instance.color == game) Find<HomeUI>().RandomizeColor();
         }
