@@ -18,7 +18,8 @@ public class AudioManager : MonoBehaviour
    [SerializeField] AudioClip[] clips;
    private float musicStartPitch;
    private float musicStartVolume;
-   private int currentMusicClipIndex;
+   // No clip is selected until the first SetMusicClip, so index 0 starts the music too.
+   private int currentMusicClipIndex = -1;
    /// <summary>
    /// Awake
    /// </summary>

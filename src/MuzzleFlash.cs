@@ -56,8 +56,9 @@ public class MuzzleFlash : MonoBehaviour
             }
         }
 
-        // Each call starts its own coroutine; an earlier one can hide the sprite before a later
-        // flash has run its full time.
+        // A new flash stops the earlier one, so it cannot hide the sprite before this flash has
+        // run its full time.
+        StopAllCoroutines();
         StartCoroutine(FlashCoroutine());
     }
 

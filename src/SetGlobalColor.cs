@@ -40,8 +40,8 @@ public class SetGlobalColor : MonoBehaviour {
         {
             float h, s, b;
             Color.RGBToHSV(color, out h, out s, out b);
-            // Hue is not wrapped, so a shift that pushes h above 1 is passed to HSVToRGB as is.
-            h += hueShift;
+            // The hue wraps around, so a shift that pushes h above 1 starts again at red.
+            h = Mathf.Repeat(h + hueShift, 1f);
             color = Color.HSVToRGB(h, s, b);
         }
 
