@@ -53,9 +53,13 @@ public class DroneExercise : MonoBehaviour, IExercise {
         // Progress counts one drone per spawn entry. If the spawner creates more or fewer drones
         // than there are entries, progress won't end at exactly 1.
         droneCount = spawnSettings.Length;
-        // Subscribed for the lifetime of this object and never removed, while the spawner belongs
-        // to the trainer and outlives each exercise instance.
+        // The spawner belongs to the trainer and outlives each exercise instance, so OnDestroy
+        // removes this again.
         droneSpawner.OnDroneDestroyed += OnDroneDestroyedCallback;
+    }
+
+    private void OnDestroy() {
+        droneSpawner.OnDroneDestroyed -= OnDroneDestroyedCallback;
     }
 
     private void OnDroneDestroyedCallback() {

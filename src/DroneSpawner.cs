@@ -149,7 +149,7 @@ public class DroneSpawner : MonoBehaviour
         for (int i = 0; i < spawnSettings.Length; ++i)
         {
             if (spawnSettings[i].spawnAfterAllPreviousDronesDestroyed)
-                yield return new WaitUntil(() => dronesDestroyed == i);
+                yield return new WaitUntil(() => dronesDestroyed >= i);
 
             // The delay applies after the wait condition is met.
             yield return new WaitForSeconds(spawnSettings[i].wait);
@@ -160,10 +160,10 @@ public class DroneSpawner : MonoBehaviour
 
     private Transform GetSpawnPoint()
     {
-        // Re-rolls to avoid the previous point; with a single spawn point this loop never ends.
+        // Re-rolls to avoid the previous point; a single spawn point is used every time.
         int index = UnityEngine.Random.Range(0, spawnPoints.Length);
 
-        while(index == lastSpawnPointIndex)
+        while(index == lastSpawnPointIndex && spawnPoints.Length > 1)
             index = UnityEngine.Random.Range(0, spawnPoints.Length);
 
         lastSpawnPointIndex = index;

@@ -26,7 +26,7 @@ public class Hunter : MonoBehaviour
         {
             // Inside 175 units the drone backs off, pushing harder the closer it is; at 100 units
             // the push is seekForce.
-            float modifier = (force.magnitude / 200) * seekForce * 2;
+            float modifier = ((200 - force.magnitude) / 200) * seekForce * 2;
             rb.AddForce(-force.normalized * modifier);
         }
         else

@@ -99,8 +99,9 @@ public partial class MegaDrone : MonoBehaviour, IDamageable
 		base.transform.rotation = Quaternion.identity;
 		this.SetState(MegaDrone.State.Inactive);
 		this.currentHealth = this.maxHealth;
-		// Paints the health indicators at full colour; it runs before the flag is set, so this
-		// must happen while health is above zero.
+		// Paints the health indicators at full colour. The flag is cleared first, as LateUpdate does
+		// not run while the drone is inactive, and this must happen while health is above zero.
+		this.damageTakenThisFrame = false;
 		this.TakeDamage(0f);
 		for (int i = 0; i < this.weapons.Length; i++)
 		{

@@ -259,7 +259,7 @@ public partial class MegaDrone2 : MonoBehaviour, IDamageable
 			amount = Mathf.Abs(Mathf.Sin(this.period * (Time.time - startTime)));
 			for (int i = 0; i < this.droneParts.Length; i++)
 			{
-				Vector3 position = this.droneParts[i].transform.up;
+				Vector3 position = this.droneParts[i].transform.localRotation * Vector3.up;
 				// Each part moves along its own up axis between 40 and maxDistance units.
 				position *= Mathf.Lerp(40f, this.maxDistance, amount);
 				this.droneParts[i].transform.localPosition = position;

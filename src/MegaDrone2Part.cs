@@ -72,8 +72,8 @@ public class MegaDrone2Part : MonoBehaviour
 		}
 		if (this.isLaserActive)
 		{
-			// Any player-layer hit along the beam is fatal.
-			if (Physics2D.RaycastNonAlloc(base.transform.position, this.lr.transform.up, this.hits, float.MaxValue, this.playerLayer.value) > 0)
+			// Any player-layer hit along the beam's length is fatal.
+			if (Physics2D.RaycastNonAlloc(base.transform.position, this.lr.transform.up, this.hits, this.laserDistance, this.playerLayer.value) > 0)
 			{
 				this.hits[0].collider.GetComponent<IDamageable>().TakeDamage(float.MaxValue);
 			}

@@ -52,11 +52,12 @@ public class PlayerProfile : ScriptableObject
         isSFXEnabled = (PlayerPrefs.GetInt("IsSFXEnabled") == 1 ? true : false);
         isMusicEnabled = (PlayerPrefs.GetInt("IsMusicEnabled") == 1 ? true : false);
 
-        // The badge array is sized from the exercise count only when first created; a stored array
-        // keeps its saved length.
+        // The badge array is sized from the exercise count when first created; a stored array from
+        // a version with fewer exercises grows to the count, keeping its badges.
         if (PlayerPrefs.HasKey("HardcoreBadges"))
         {
             hardcoreBadges = PlayerPrefsX.GetBoolArray("HardcoreBadges");
+            System.Array.Resize(ref hardcoreBadges, Mathf.Max(hardcoreBadges.Length, Singleton<GameManager>.instance.exercises.GetCount()));
         }
         else
         {

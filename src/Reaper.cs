@@ -54,10 +54,10 @@ public class Reaper : MonoBehaviour
 	private IEnumerator ReaperBehaviourChangeCoroutine()
 	{
 		this.drone.Invulnerability = true;
-		// Extra force is added on every activation.
+		// Extra force is added on every activation and taken off again when the burst ends.
 		this.motor.maxForce += this.reaperExtraForce;
 		yield return new WaitForSeconds(this.reaperInvulnerableDuration);
-		this.reaperExtraForce -= this.reaperExtraForce;
+		this.motor.maxForce -= this.reaperExtraForce;
 		this.drone.Invulnerability = false;
 		yield break;
 	}

@@ -55,10 +55,6 @@ public class ShootingExercise : MonoBehaviour, IExercise {
         }
     }
 
-    /// <summary>
-    /// allWavesCleared is never reset, so once it has been cleared the exercise reports complete on
-    /// every later setup.
-    /// </summary>
     public void SetupExercise(SpaceShip ship) {
         exerciseReady = true;
         for (int i = 0; i < waves.Length; i++) {
@@ -70,6 +66,7 @@ public class ShootingExercise : MonoBehaviour, IExercise {
         EndExercise();
 
         currentWaveIndex = 0;
+        allWavesCleared = false;
     }
 
     public bool IsComplete() {

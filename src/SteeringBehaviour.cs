@@ -212,16 +212,18 @@ public class SteeringBehaviour : MonoBehaviour
 
 
     /// <summary>
-    /// The query has no layer mask, so it can return this agent's own collider. Only the first
-    /// result is checked for the Drone tag, and the push shrinks as the number of overlaps rises.
+    /// The query has no layer mask, so it can return this agent's own collider, which is skipped.
+    /// The first other Drone-tagged result pushes this agent away from it, and the push shrinks as
+    /// the number of overlaps rises.
     /// </summary>
     public void Seperation() {
         int colliding = Physics2D.OverlapCircleNonAlloc(transform.position, colliderRadius, overlapCirlceResults);
-        if (colliding > 0) {
-            if (overlapCirlceResults[0].CompareTag("Drone")) {
-                desiredVelocity = -((Vector2)(transform.position - overlapCirlceResults[0].transform.position).normalized);
+        for (int i = 0; i < colliding; i++) {
+            if (overlapCirlceResults[i].transform != transform && overlapCirlceResults[i].CompareTag("Drone")) {
+                desiredVelocity = (Vector2)(transform.position - overlapCirlceResults[i].transform.position).normalized;
                 desiredVelocity *= (maxVelocity / colliding) * 0.5f;
                 steering += Vector2.ClampMagnitude(desiredVelocity - velocity, maxForce);
+                break;
             }
         }
     }

@@ -156,8 +156,8 @@ public class Trainer : MonoBehaviour {
     void SetupExercise() {
         if (currentIExercise.ShowProgress()) {
             trainerUI.SetProgressBarVisibility(true);
-            // This is subscribed again on every setup, including restarts, and never removed, so
-            // the handlers pile up on the same exercise.
+            // Removed first, so a setup again (a restart) does not add the handler twice.
+            currentIExercise.OnProgressChange -= trainerUI.SetProgressBarFill;
             currentIExercise.OnProgressChange += trainerUI.SetProgressBarFill;
         }
         else {

@@ -176,13 +176,13 @@ public class DroneTests : GameTest
     [Fact]
     public void ShooterHoldsOffThenFiresLasersInItsColourThatKillTheShip()
     {
-        Open(() => Exercise(Points, (0, T.shooter, false)));
+        Open(() => Exercise(new[] { Points[2] }, (0, T.shooter, false)));   // its one spawn point
         Begin();
         Drone d = spawned[0].d;
         float near = 1000;
         Assert.True(Host.Until(() => { Watch(); near = Mathf.Min(near, Vector2.Distance(d.transform.position, At)); return !ship.isActive; }, 6));
         // It closed in to within 175 and was backing off.
-        Assert.True(near < 175 && near > 140 && Vector2.Dot(d.GetComponent<Rigidbody2D>().velocity, d.transform.position - At) > 0);
+        Assert.True(near < 140 && near > 130 && Vector2.Dot(d.GetComponent<Rigidbody2D>().velocity, d.transform.position - At) > 0);
         float quiet = shots[0].time - spawned[0].time;
         Assert.True(quiet > 2.95f && quiet < 3.1f && shots.Count >= 2 && shots[0].l == null && Playing("DroneFire"));
         Assert.Equal(0.5f, shots[1].time - shots[0].time, 1);
@@ -244,15 +244,16 @@ public class DroneTests : GameTest
         Host.Seconds(1.1f);
         Assert.True(Grown(1) && Mathf.Round(Vector3.Distance(beams[1].GetPosition(0), beams[1].GetPosition(1))) == 350);
         Assert.True(Host.Until(() => beams[0].enabled && beams[2].enabled && !beams[1].enabled && !beams[3].enabled, 1) && mega.transform.eulerAngles.z < turned);
-        // Then all on, the parts pulsing 40 to 50 out, until a grown laser crosses the ship.
-        float near = 100, far = 0;
+        // Then all on, the parts pulsing 40 to 50 out along their own axes, until a grown laser crosses the ship.
+        float near = 100, far = 0, off = 0;
         Assert.True(Host.Until(() =>
         {
-            float d = parts[0].transform.localPosition.magnitude;
-            if (beams.All(b => b.enabled)) { near = Mathf.Min(near, d); far = Mathf.Max(far, d); }
+            Transform p = parts[0].transform;
+            float d = p.localPosition.magnitude;
+            if (beams.All(b => b.enabled)) { near = Mathf.Min(near, d); far = Mathf.Max(far, d); off = Mathf.Max(off, Vector2.Angle(p.localPosition, p.localRotation * Vector3.up)); }
             return !ship.isActive;
         }, 8));
-        Assert.True(near < 41 && far > 49 && far <= 50 && Fill == 0 && On(mega));
+        Assert.True(near < 41 && far > 49 && far <= 50 && off < 1 && Fill == 0 && On(mega));
         Host.Seconds(2.1f);
         Assert.False(On(mega));
 

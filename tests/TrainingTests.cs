@@ -212,10 +212,11 @@ public class TrainingTests : GameTest
     [Fact]
     public void OnHardcoreEachArmedItemCountsOnceAndAReplayEarnsTheBadgeButUnlocksNothing()
     {
-        PlayerPrefs.SetInt("MaxUnlockedExerciseNormal", 2);
+        PlayerPrefs.SetInt("MaxUnlockedExerciseNormal", 3);
+        PlayerPrefsX.SetBoolArray("HardcoreBadges", new[] { true, false });   // saved when there were two exercises
         Launch(2);
-        Put(0, Pickup(9, 6, new Vector2(50, 0), new Vector2(-50, 0)), type: Type.Movement);
-        Play(0);
+        Put(2, Pickup(9, 6, new Vector2(50, 0), new Vector2(-50, 0)), type: Type.Movement);
+        Play(2);
         SpriteRenderer[] items = Find<PickupExercise>().GetComponentsInChildren<SpriteRenderer>();
         Assert.All(items, i => Assert.Equal(Color.clear, i.color));
         Ready();
@@ -237,8 +238,8 @@ public class TrainingTests : GameTest
         Assert.True(Host.Until(() => Shown("nextBtn"), 4));
         Assert.Equal(0.2f, checkpoint.pitch, 4);
         Assert.All(items, i => Assert.Equal(Color.clear, i.color));
-        Assert.Equal(new[] { true, false, false, false, false }, PlayerPrefsX.GetBoolArray("HardcoreBadges"));
-        Assert.Equal(2, PlayerPrefs.GetInt("MaxUnlockedExerciseNormal"));
+        Assert.Equal(new[] { true, false, true, false, false }, PlayerPrefsX.GetBoolArray("HardcoreBadges"));
+        Assert.Equal(3, PlayerPrefs.GetInt("MaxUnlockedExerciseNormal"));
         Assert.Empty(AnalyticsEvent.recorded);
         NoErrors();
     }
