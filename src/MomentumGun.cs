@@ -100,10 +100,10 @@ public class MomentumGun : MonoBehaviour, IWeapon
     private void GainMomentum()
     {
         // Speed at or below 1 wipes all stored charge, so the ship has to keep moving to build it.
-        // At speed 10 it gains 0.1 per frame, so the rate depends on frame rate.
+        // At speed 10 it gains 3 a second, 0.1 a frame at the game's 30 frames a second.
         if (ship.GetVelocity().magnitude > momentumThreshold)
         {
-            momentumGained += ship.GetVelocity().magnitude * 0.01f;
+            momentumGained += ship.GetVelocity().magnitude * 0.3f * Time.deltaTime;
 
             momentumGained = Mathf.Clamp(momentumGained, 0f, maxMomentum);
         }

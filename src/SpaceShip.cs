@@ -151,7 +151,8 @@ public partial class SpaceShip : MonoBehaviour, IDamageable, ISteeringTarget
         // which case EquipWeapon returns early.
         EquipWeapon(null);
 
-        if (OnHealthChange != null) OnHealthChange(maxHealth);
+        // Full health, as the fraction Damage sends.
+        if (OnHealthChange != null) OnHealthChange(1f);
     }
 
 
@@ -187,9 +188,8 @@ public partial class SpaceShip : MonoBehaviour, IDamageable, ISteeringTarget
         // Angle in degrees from +x; e.g. dir (0,1) gives 90, and the rotation applied is -90.
         float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
 
-        // A zero angle (including dir of zero length) is ignored so releasing the stick does not
-        // snap the ship to 0.
-        if (Mathf.Approximately(angle, 0)) return;
+        // A dir of zero length is ignored so releasing the stick does not snap the ship to 0.
+        if (Mathf.Approximately(dir.sqrMagnitude, 0)) return;
 
         rb.angularVelocity = 0;
 
@@ -366,6 +366,8 @@ public partial class SpaceShip : MonoBehaviour, IDamageable, ISteeringTarget
             duration2 += Time.unscaledDeltaTime;
             yield return null;
         }
+        Time.timeScale = 1f;
+        Time.fixedDeltaTime = 0.02f;
 
         if (OnDestroyedPostSlowMotion != null) OnDestroyedPostSlowMotion();
     }

@@ -144,8 +144,8 @@ public class TrainingTests : GameTest
         Assert.Equal("2", Timer);
         ui.RestartExercise();
         Host.Frames(2);
-        // Back to the speed before the pause (the slow motion leaves it a frame short of 1).
-        Assert.True(Time.timeScale > 0.95f && !Shown("pauseMenu"));
+        // Back to the speed before the pause (full speed after the slow motion).
+        Assert.True(Time.timeScale == 1 && !Shown("pauseMenu"));
         AssertSetUp("3");
 
         ui.TogglePause();

@@ -172,14 +172,16 @@ public class WeaponTests : GameTest
         Tap();   // no momentum yet
         Assert.False(hits.Sum() > 0 || Plays("MomentumBlast") || ship.stopMovement);
 
-        // Flying away (stick right: world -y) builds momentum.
+        // Flying away (stick right: world -y) builds momentum, in the same time on a slower phone.
+        Application.targetFrameRate = 20;
         Stick(1, 0);
         Host.Seconds(0.45f);
         Assert.True(Plays("MomentumCharging") && !Plays("MomentumCharged"));
         Host.Seconds(1);
         Assert.True(Plays("MomentumCharged"));
-        // Turned back to the row (stick left, a touch up: the exact left is ignored), still gliding.
-        Stick(-1, 0.001f);
+        Application.targetFrameRate = 30;
+        // Turned back to the row (stick left), still gliding.
+        Stick(-1, 0);
         Host.Frames(2);
         Stick(0, 0);
         Tap();
