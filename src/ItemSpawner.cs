@@ -114,7 +114,7 @@ public partial class ItemSpawner : NetworkBehaviour
                 {
                     if (existingPowerups[i].name == powerups[currentPowerupIndex].name)
                     {
-                        // If every powerup type is already active, this loop never ends.
+                        // SpawnPowerups asks only while one type is not on the field, so this loop ends.
                         powerupAvailable = false; // go through the process again
                     }
                 }
@@ -150,8 +150,9 @@ public partial class ItemSpawner : NetworkBehaviour
                 timeElapsedWaitingForNextPowerup += Time.deltaTime;
                 yield return null;
             }
-            // When every point is taken this round is skipped and a new random wait begins.
-            if (availableSpawnPositions.Count > 0)
+            // When every point is taken, or every powerup is already on the field, this round is
+            // skipped and a new random wait begins.
+            if (availableSpawnPositions.Count > 0 && Array.Exists(powerups, p => !p.isReadyToUse))
             {
                 Vector3 spawnPoint = GetSpawnPoint();
                 if (isSinglePlayer)

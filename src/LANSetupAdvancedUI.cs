@@ -80,18 +80,18 @@ public class LANSetupAdvancedUI : MonoBehaviour {
     }
 
     /// <summary>
-    /// manager is null if Start never ran, so neither handler was attached; the escape handler
-    /// still stays subscribed in that case.
+    /// manager is null if Start never ran, so neither manager handler was attached; the escape
+    /// handler is removed in any case.
     /// </summary>
     void OnDisable()
     {
+        // Pairs with OnEnable so Back is only bound while this screen is enabled.
+        Singleton<UIHelper>.instance.OnEscape -= Back;
+
         if (manager == null) return;
 
         manager.OnOtherClientDisconnected -= HidePreMatchScreen;
         manager.OnMatchAboutToStart -= DisplayPreMatchScreen;
-
-        // Pairs with OnEnable so Back is only bound while this screen is enabled.
-        Singleton<UIHelper>.instance.OnEscape -= Back;
     }
 
     private void OnEnable()

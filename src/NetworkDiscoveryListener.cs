@@ -69,9 +69,9 @@ public class NetworkDiscoveryListener : NetworkDiscovery{
 	#region Public -Void - OnReceivedBroadcast
     public override void OnReceivedBroadcast(string fromAddress, string data)
     {
-		// Ignores this device's own broadcast; the sender address can carry a prefix, so Contains
-		// is used instead of equality.
-		if(fromAddress.Contains(Network.player.ipAddress)){
+		// Ignores this device's own broadcast; the sender address can carry a prefix ("::ffff:"), so
+		// the part after the last ':' is compared.
+		if(fromAddress.Substring(fromAddress.LastIndexOf(':') + 1) == Network.player.ipAddress){
 			return;
 		}
 		

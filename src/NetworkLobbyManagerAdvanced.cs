@@ -56,8 +56,8 @@ public class NetworkLobbyManagerAdvanced : NetworkLobbyManager {
 	public override void OnServerConnect(NetworkConnection conn)
 	{
 		base.OnServerConnect(conn);
-		// Connection 0 is the host's own local client; only the remote player (sent to as
-		// connection 1) gets the host's selection.
+		// Connection 0 is the host's own local client; only the remote player (sent to on its own
+		// connection) gets the host's selection.
 		if(conn.connectionId != 0) {
 			// The 1 s delay gives the client time to register its handler for message 49 in
 			// OnLobbyClientConnect.
@@ -67,7 +67,7 @@ public class NetworkLobbyManagerAdvanced : NetworkLobbyManager {
 				// Payload format is "shipType:displayName"; the receiver splits on ':', so only
 				// the text up to the next ':' of the name survives.
 				var msg = new NetworkSystem.StringMessage(shipType+":"+dName);
-				NetworkServer.SendToClient(1, serverGamePlayerSelectionMsgType, msg);
+				NetworkServer.SendToClient(conn.connectionId, serverGamePlayerSelectionMsgType, msg);
 			});
 		}
 	}
@@ -95,8 +95,9 @@ public class NetworkLobbyManagerAdvanced : NetworkLobbyManager {
 	public override void OnServerDisconnect(NetworkConnection conn)
 	{
 		base.OnServerDisconnect(conn);
-		// Only the remote player's connection (id 1) counts as the other player leaving.
-		if(conn.connectionId == 1){
+		// Only a remote player's connection (not the host's own, id 0) counts as the other player
+		// leaving.
+		if(conn.connectionId != 0){
 			if(OnOtherClientDisconnected != null){
 				OnOtherClientDisconnected();
 			}

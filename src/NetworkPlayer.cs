@@ -61,10 +61,17 @@ public class NetworkPlayer : NetworkBehaviour
         networkGame = Singleton<GameManager>.instance.gameInstances.networkGame;
         spaceShip = GetComponent<SpaceShip>();
         // The result screen decides whether a lost opponent still allows staying on the results or
-        // forces a quit.
-        networkManager.OnOtherClientDisconnected += HandleClientDisconnection;
+        // forces a quit. Only this phone's own player listens, so a disconnect is handled once;
+        // removed first, as Init runs again when isLocalPlayer changes, and again in OnDestroy.
+        networkManager.OnOtherClientDisconnected -= HandleClientDisconnection;
+        if (isLocalPlayer) networkManager.OnOtherClientDisconnected += HandleClientDisconnection;
         StartCoroutine(RRTCheckCoroutine());
         GetComponentInChildren<ShipUI>().Init();
+    }
+
+    void OnDestroy()
+    {
+        if (networkManager != null) networkManager.OnOtherClientDisconnected -= HandleClientDisconnection;
     }
 
     void HandleClientDisconnection()
@@ -320,7 +327,7 @@ public class NetworkPlayer : NetworkBehaviour
         {
             GUIStyle myStyle = new GUIStyle();
             myStyle.fontSize = 45;
-            GUILayout.Label("RTT " + rtt);
+            GUILayout.Label("RTT " + rtt, myStyle);
         }
     }
 

@@ -323,7 +323,13 @@ public partial class Powerup : NetworkBehaviour
         {
             return true;
         }
-        if (target.damageModifier < 1 && type == Type.Invulnerability)
+        // Armour would only weaken armour or invulnerability already on; invulnerability may
+        // replace armour.
+        if (target.damageModifier < 1 && type == Type.Armour2x)
+        {
+            return true;
+        }
+        if (target.damageModifier == 0 && type == Type.Invulnerability)
         {
             return true;
         }

@@ -287,8 +287,16 @@ public class DuelTests : GameTest
         Assert.True(Plain(Me) && Plain(Them) && !Kind("FireRate").isReadyToUse);
         Assert.Empty(FindAll<AttachToClosestTarget>());
         Host.Until(() => Free);
-        foreach (string kind in new[] { "Invulnerability", "Armour", "Invisibility" }) Take(kind, Me);
+        foreach (string kind in new[] { "Armour", "Invulnerability", "Invisibility" }) Take(kind, Me);
+        // Armour again would only weaken the invulnerability: it stays on the field.
+        Kind("Armour").CallRpcActivate(Me.transform.position);
+        Host.Frames(2);
+        Assert.True(Kind("Armour").isReadyToUse && On["Invulnerability"](Me));
         Assert.True(Gfx(Me).activeSelf && Me.spriteHolder.GetComponentsInChildren<SpriteRenderer>().All(r => r.color.a == 0.25f));
+        // Every kind on the field, off the points, while points are free: the spawner waits.
+        foreach (Powerup p in Powerups) p.CallRpcActivate(new Vector3(300, 300));
+        Host.Seconds(8);
+        Assert.Equal(6, Ready.Length);
         NoErrors();
     }
 

@@ -14,6 +14,7 @@ public class LobbyTests : GameTest
     [Fact]
     public void NearbyPhonesAreListedWhileTheyBroadcast()
     {
+        Host.WifiAddress = "192.168.0.1";   // a part of the other phone's 192.168.0.17
         Lan.Start();
         Assert.True(Assert.Single(FindAll<NetworkDiscoveryListener>()).isClient);
         Assert.False(Assert.Single(FindAll<NetworkDiscoveryBroadcast>()).running);

@@ -434,7 +434,7 @@ namespace UnityEngine.Networking
     public static class OtherPhone
     {
         /// <summary>Its Wi-Fi address, a setting: only ever a string.</summary>
-        public static string Address = "192.168.0.7";
+        public static string Address = "192.168.0.17";
         /// <summary>The round trip (ms) this phone's client reports while joined to it.</summary>
         public static int Rtt = 60;
         public static bool Hosting { get; private set; }
