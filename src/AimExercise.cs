@@ -87,7 +87,7 @@ public partial class AimExercise : MonoBehaviour, IExercise {
         targetHitSFX.Play();
 
         // Progress can go above 1 if pointsRequired is not a whole number.
-        OnProgressChange?.Invoke((float)pointsScored / (float)pointsRequired);
+        OnProgressChange?.Invoke(pointsScored / pointsRequired);
 
         if (pointsScored >= pointsRequired) {
             EndExercise();

@@ -34,8 +34,7 @@ public class CustomNetworkLobbyPlayer : NetworkLobbyPlayer
     /// </summary>
     public override bool OnSerialize(NetworkWriter writer, bool forceAll)
     {
-        bool dirty = base.OnSerialize(writer, forceAll);
-        return dirty;
+        return base.OnSerialize(writer, forceAll);
     }
 
     public override void OnDeserialize(NetworkReader reader, bool initialState)

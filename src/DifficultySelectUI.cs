@@ -52,7 +52,7 @@ public class DifficultySelectUI : MonoBehaviour
     {
         PlayerPrefs.SetInt("Difficulty", 1);
         AudioManager.instance.Play("Accept");
-        playerProfile.difficulty = PlayerProfile.Difficulty.Normal; ;
+        playerProfile.difficulty = PlayerProfile.Difficulty.Normal;
         UpdateSelectionButtons();
         difficultyIcon.sprite = GameManager.instance.playerProfile.difficulty == PlayerProfile.Difficulty.Normal ? normalIcon : hardcoreIcon;
     }

@@ -101,7 +101,7 @@ public class HomeUI : MonoBehaviour
     public void RandomizeColor()
     {
         // Range with an int upper bound excludes it, so any index of GameColors can be picked.
-        GameManager.instance.color = (Color)Colors.GameColors[Random.Range(0, Colors.GameColors.Length)];
+        GameManager.instance.color = Colors.GameColors[Random.Range(0, Colors.GameColors.Length)];
 
         AudioManager.instance.Play("Click");
     }

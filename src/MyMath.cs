@@ -37,7 +37,6 @@ public static class MyMath
    {
       float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
       // Subtracting 90 makes local +Y face dir. For example, dir (1,0) gives a Z rotation of -90°.
-      Quaternion rotation = Quaternion.Euler(new Vector3(0, 0, angle - 90));
-      return rotation;
+      return Quaternion.Euler(new Vector3(0, 0, angle - 90));
    }
 }

@@ -31,7 +31,7 @@ public class SelectUI : MonoBehaviour
     void updateStats(Transform playerUI, int index, bool isOne)
     {
         playerUI.Find("Name").GetComponent<Text>().text = GameManager.instance.shipFleet.list[index].type;
-        playerUI.Find("Special Ability").GetComponent<Text>().text = GameManager.instance.shipFleet.list[index].specialAttack; ;
+        playerUI.Find("Special Ability").GetComponent<Text>().text = GameManager.instance.shipFleet.list[index].specialAttack;
         playerUI.Find("Info").GetComponent<Text>().text = GameManager.instance.shipFleet.list[index].info;
 
         playerUI.Find("ShipGraphicX").GetComponent<Image>().sprite = GameManager.instance.shipFleet.list[index].spriteX;

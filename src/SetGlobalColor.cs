@@ -75,7 +75,7 @@ public class SetGlobalColor : MonoBehaviour {
     public void Reset()
     {
         // reset the color
-        color = (Color)Colors.GameColors[3];
+        color = Colors.GameColors[3];
         if (alpha > 0)
         {
             color.a = alpha / 256f;

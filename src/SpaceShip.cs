@@ -193,7 +193,6 @@ public partial class SpaceShip : MonoBehaviour, IDamageable, ISteeringTarget
 
         rb.angularVelocity = 0;
 
-        Quaternion rotation = Quaternion.Euler(new Vector3(0, 0, -angle));
         rb.MoveRotation(-angle);
     }
 

@@ -72,14 +72,14 @@ public class SteeringBehaviour : MonoBehaviour
     /// </summary>
     public void Seek(Vector3 targetPos) {
         desiredVelocity = (targetPos - transform.position).normalized * maxVelocity;
-        Vector2 steer = desiredVelocity - (Vector2)velocity;
+        Vector2 steer = desiredVelocity - velocity;
 
         steering += Vector2.ClampMagnitude(steer, maxForce);
     }
 
     public void Flee(Vector3 targetPos) {
         desiredVelocity = ((Vector2)(transform.position - targetPos).normalized * maxVelocity);
-        Vector2 steer = desiredVelocity - (Vector2)velocity;
+        Vector2 steer = desiredVelocity - velocity;
         steering += Vector2.ClampMagnitude(steer, maxForce);
     }
 
@@ -99,7 +99,7 @@ public class SteeringBehaviour : MonoBehaviour
             desiredVelocity = targetOffset.normalized * maxVelocity * (distance / slowDownRadius);
         }
         
-        Vector2 steer = desiredVelocity - (Vector2)velocity;
+        Vector2 steer = desiredVelocity - velocity;
 
         steering += Vector2.ClampMagnitude(steer, maxForce);
     }
@@ -115,8 +115,7 @@ public class SteeringBehaviour : MonoBehaviour
 
             Vector3 dir = (-transform.position).normalized;
 
-            Vector3 avoidPos = dir;
-            desiredVelocity = (Vector2)(avoidPos.normalized * maxVelocity);
+            desiredVelocity = dir.normalized * maxVelocity;
             steering += Vector2.ClampMagnitude(desiredVelocity, maxForce);
         }
         else {
