@@ -38,11 +38,11 @@ public class AimExerciseTarget : MonoBehaviour, IDamageable {
             RemoveFocus();
             // Shakes the target horizontally for one second after a hit. This offsets its
             // position, which is why AimExercise restores start positions on setup.
-            Singleton<Helper>.instance.InvokeFor(1, fn);
+            Singleton<Helper>.instance.InvokeFor(1, ShakeHorizontally);
         }
     }
 
-    private void fn() {
+    private void ShakeHorizontally() {
         transform.position += (Vector3.right * Mathf.Sin(Time.time * 30));
     }
 }

@@ -39,10 +39,10 @@ public class DroneExercise : MonoBehaviour, IExercise {
             gravityPickup = gravityPickupGO.GetComponent<GravityPickup>();
         }
 
-        GameObject spawnPoint = Instantiate(droneSpawnPointsPrefab);
-        spawnPoints = new Transform[spawnPoint.transform.childCount];
+        GameObject spawnPointsRoot = Instantiate(droneSpawnPointsPrefab);
+        spawnPoints = new Transform[spawnPointsRoot.transform.childCount];
         int i = 0;
-        foreach (Transform child in spawnPoint.transform) {
+        foreach (Transform child in spawnPointsRoot.transform) {
             spawnPoints[i] = child.GetChild(0);
             i++;
         }

@@ -76,13 +76,13 @@ public class GameManager : Singleton<GameManager>
       return Color.HSVToRGB(H, S, V);
    }
 
-   public Color GetColor(float hueShift, float valueShit)
+   public Color GetColor(float hueShift, float valueShift)
    {
       float H, S, V;
       Color.RGBToHSV(color, out H, out S, out V);
       H += hueShift;
       // Value is added without clamping.
-      V += valueShit;
+      V += valueShift;
       return Color.HSVToRGB(H, S, V);
    }
 

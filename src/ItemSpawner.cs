@@ -141,11 +141,11 @@ public partial class ItemSpawner : NetworkBehaviour
     {
         while (true)
         {
-            float spawnRate = UnityEngine.Random.Range(minMaxDuration.x, minMaxDuration.y);
+            float waitDuration = UnityEngine.Random.Range(minMaxDuration.x, minMaxDuration.y);
             timeElapsedWaitingForNextPowerup = 0;
             // Counts frame time manually so ClearPowerups can restart the wait by zeroing the
             // counter.
-            while (timeElapsedWaitingForNextPowerup < spawnRate)
+            while (timeElapsedWaitingForNextPowerup < waitDuration)
             {
                 timeElapsedWaitingForNextPowerup += Time.deltaTime;
                 yield return null;

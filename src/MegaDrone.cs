@@ -181,9 +181,9 @@ public partial class MegaDrone : MonoBehaviour, IDamageable
 	{
 		this.droneSpawner.DroneDestroyed();
 		AudioManager.instance.Play("MegaDroneExplosion");
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.destructionVFXPrefab, base.transform.position, Quaternion.identity);
-		gameObject.GetComponent<SetParticleSystemColor>().SetColor(this.defaultColor);
-		UnityEngine.Object.Destroy(gameObject, 3f);
+		GameObject destructionVFX = UnityEngine.Object.Instantiate<GameObject>(this.destructionVFXPrefab, base.transform.position, Quaternion.identity);
+		destructionVFX.GetComponent<SetParticleSystemColor>().SetColor(this.defaultColor);
+		UnityEngine.Object.Destroy(destructionVFX, 3f);
 		// Deactivating triggers OnDisable, which resets the state to Inactive.
 		base.gameObject.SetActive(false);
 	}
@@ -287,9 +287,9 @@ public partial class MegaDrone : MonoBehaviour, IDamageable
 			// Stops the ram tween before deactivating so the object does not keep moving.
 			iTween.Stop(base.gameObject);
 			collision.collider.GetComponent<IDamageable>().TakeDamage(float.MaxValue);
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.destructionVFXPrefab, base.transform.position, Quaternion.identity);
-			gameObject.GetComponent<SetParticleSystemColor>().SetColor(this.defaultColor);
-			UnityEngine.Object.Destroy(gameObject, 3f);
+			GameObject destructionVFX = UnityEngine.Object.Instantiate<GameObject>(this.destructionVFXPrefab, base.transform.position, Quaternion.identity);
+			destructionVFX.GetComponent<SetParticleSystemColor>().SetColor(this.defaultColor);
+			UnityEngine.Object.Destroy(destructionVFX, 3f);
 			AudioManager.instance.Play("MegaDroneExplosion");
 			base.gameObject.SetActive(false);
 			this.SetState(MegaDrone.State.Inactive);

@@ -248,13 +248,13 @@ public partial class MegaDrone2 : MonoBehaviour, IDamageable
 	private IEnumerator RotatingLaserCoroutine()
 	{
 		// Integer Range excludes the upper bound, so the pulsing lasts at least 4 or 5 seconds.
-		float repeatCount = (float)UnityEngine.Random.Range(4, 6);
+		float repeatDuration = (float)UnityEngine.Random.Range(4, 6);
 		float repeatTimeElapsed = 0f;
 		float amount = 0f;
 		float startTime = Time.time;
 		// After the time is up, the loop keeps going until the sine pulse is near zero, so parts
 		// end close to the 40 unit inner radius instead of snapping in.
-		while (repeatTimeElapsed <= repeatCount || amount >= 0.02f)
+		while (repeatTimeElapsed <= repeatDuration || amount >= 0.02f)
 		{
 			amount = Mathf.Abs(Mathf.Sin(this.period * (Time.time - startTime)));
 			for (int i = 0; i < this.droneParts.Length; i++)

@@ -45,12 +45,12 @@ public class MegaDroneWeapon : MonoBehaviour
 
 	private void Fire()
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.laserPrefab, base.transform.position, base.transform.rotation);
-		gameObject.GetComponent<DroneLaser>().Fire(this.impulse);
+		GameObject laser = UnityEngine.Object.Instantiate<GameObject>(this.laserPrefab, base.transform.position, base.transform.rotation);
+		laser.GetComponent<DroneLaser>().Fire(this.impulse);
 		// Without a MegaDrone parent the bullet keeps its prefab colour.
 		if (this.drone != null)
 		{
-			gameObject.GetComponent<SpriteRenderer>().color = this.drone.defaultColor;
+			laser.GetComponent<SpriteRenderer>().color = this.drone.defaultColor;
 		}
 	}
 }

@@ -65,7 +65,7 @@ public class NetworkPlayer : NetworkBehaviour
         // removed first, as Init runs again when isLocalPlayer changes, and again in OnDestroy.
         networkManager.OnOtherClientDisconnected -= HandleClientDisconnection;
         if (isLocalPlayer) networkManager.OnOtherClientDisconnected += HandleClientDisconnection;
-        StartCoroutine(RRTCheckCoroutine());
+        StartCoroutine(RTTCheckCoroutine());
         GetComponentInChildren<ShipUI>().Init();
     }
 
@@ -272,7 +272,7 @@ public class NetworkPlayer : NetworkBehaviour
     /// The warning needs RTT above 100 on two readings 2 seconds apart. Once shown, the counter
     /// grows by 1 per loop and hides it when it passes 3.5, on the 4th pass.
     /// </summary>
-    IEnumerator RRTCheckCoroutine()
+    IEnumerator RTTCheckCoroutine()
     {
         float warningThreshold = 100;
         float messageActiveTimeElapsed = 0f;

@@ -54,7 +54,7 @@ public class SetGlobalColor : MonoBehaviour {
         // The colour is written to every supported target present on this object.
         var uiObject = GetComponent<MaskableGraphic>();
         var sprite = GetComponent<SpriteRenderer>();
-        var particleSystem = GetComponent<SetParticleSystemColor>();
+        var particleSystemColor = GetComponent<SetParticleSystemColor>();
 
         if (uiObject != null)
         {
@@ -66,9 +66,9 @@ public class SetGlobalColor : MonoBehaviour {
             sprite.color = color;
         }
 
-        if (particleSystem != null)
+        if (particleSystemColor != null)
         {
-            particleSystem.SetColor(color);
+            particleSystemColor.SetColor(color);
         }
     }
 
@@ -83,7 +83,7 @@ public class SetGlobalColor : MonoBehaviour {
 
         var uiObject = GetComponent<MaskableGraphic>();
         var sprite = GetComponent<SpriteRenderer>();
-        var particleSystem = GetComponent<SetParticleSystemColor>();
+        var particleSystemColor = GetComponent<SetParticleSystemColor>();
 
         if (uiObject != null)
         {
@@ -95,9 +95,9 @@ public class SetGlobalColor : MonoBehaviour {
             sprite.color = color;
         }
 
-        if (particleSystem != null)
+        if (particleSystemColor != null)
         {
-            particleSystem.SetColor(color);
+            particleSystemColor.SetColor(color);
         }
     }
 }

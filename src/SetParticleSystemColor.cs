@@ -29,8 +29,8 @@ public class SetParticleSystemColor : MonoBehaviour
             }
             if (configurations[i].setTrailColor)
             {
-                ParticleSystem.TrailModule main = configurations[i].ps.trails;
-                main.colorOverLifetime = new ParticleSystem.MinMaxGradient( color);
+                ParticleSystem.TrailModule trails = configurations[i].ps.trails;
+                trails.colorOverLifetime = new ParticleSystem.MinMaxGradient( color);
             }
         }
     }
@@ -47,8 +47,8 @@ public class SetParticleSystemColor : MonoBehaviour
             }
             if (configurations[i].setTrailColor)
             {
-                ParticleSystem.TrailModule main = configurations[i].ps.trails;
-                main.colorOverLifetime = new ParticleSystem.MinMaxGradient(c1, c2);
+                ParticleSystem.TrailModule trails = configurations[i].ps.trails;
+                trails.colorOverLifetime = new ParticleSystem.MinMaxGradient(c1, c2);
             }
         }
     }

@@ -353,16 +353,16 @@ public partial class SpaceShip : MonoBehaviour, IDamageable, ISteeringTarget
         // Time scale ramps linearly from 0.2 to 1 over 2 real seconds; e.g. after 1 s it is 0.6.
         // Unscaled time is used so the slowdown does not stretch the ramp itself.
         float duration = 2f;
-        float duration2 = 0;       
+        float timeElapsed = 0;       
 
-        while (duration2 < duration)
+        while (timeElapsed < duration)
         {
-            Time.timeScale = Mathf.Lerp(0.2f, 1f, duration2 / duration);
+            Time.timeScale = Mathf.Lerp(0.2f, 1f, timeElapsed / duration);
             // Fixed step scales with time so physics stays smooth while slowed; 0.02 is the
             // assumed base step.
             Time.fixedDeltaTime = 0.02f * Time.timeScale;
 
-            duration2 += Time.unscaledDeltaTime;
+            timeElapsed += Time.unscaledDeltaTime;
             yield return null;
         }
         Time.timeScale = 1f;

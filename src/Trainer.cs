@@ -82,14 +82,14 @@ public class Trainer : MonoBehaviour {
         int index = Singleton<GameManager>.instance.currentExerciseIndex;
         // The exercise is fetched before the bounds check. GetExercise must therefore tolerate an
         // index one past the end.
-        ExercisesData.Exercise v = exercises.GetExercise(index);
+        ExercisesData.Exercise exerciseData = exercises.GetExercise(index);
 
         if (index >= exercises.GetCount()) {
             trainerUI.Back();
             return;
         }
 
-        if (v.tutorialType != Tutorial.Type.None && !Singleton<GameManager>.instance.ignoreTutorial) {
+        if (exerciseData.tutorialType != Tutorial.Type.None && !Singleton<GameManager>.instance.ignoreTutorial) {
             trainerUI.DisplayTutorialPopup();
         }
 
@@ -101,7 +101,7 @@ public class Trainer : MonoBehaviour {
             currentExercise = null;
         }
 
-        if (v.type == ExercisesData.ExerciseType.Movement) {
+        if (exerciseData.type == ExercisesData.ExerciseType.Movement) {
             trainerUI.DisableAttack();
         }
         else {
@@ -110,11 +110,11 @@ public class Trainer : MonoBehaviour {
 
         trainerUI.DisplayIntroScreen();
 
-        currentExercise = Instantiate(v.prefab, Vector3.zero, Quaternion.identity);
+        currentExercise = Instantiate(exerciseData.prefab, Vector3.zero, Quaternion.identity);
 
-        int temp = Singleton<GameManager>.instance.exercises.GetCategoryIndex(index);
+        int categoryIndex = Singleton<GameManager>.instance.exercises.GetCategoryIndex(index);
         // Music clips are offset by one from category indices.
-        AudioManager.instance.SetMusicClip(temp + 1);
+        AudioManager.instance.SetMusicClip(categoryIndex + 1);
         StartCoroutine(GenericTrainingCoroutine());
     }
 

@@ -350,13 +350,13 @@ public class TrainerUI : MonoBehaviour {
   //Coroutines
   private IEnumerator StartExerciseWaitCoroutine() {
     startExerciseCountDown.SetActive(true);
-    var time = startExerciseCountDown.GetComponentInChildren<Text>();
+    var countDownText = startExerciseCountDown.GetComponentInChildren<Text>();
     int t = 3;
     // Pause is blocked through the 3-2-1 count: three beats of 0.3s scaled time, about 0.9s.
     isPauseAllowed = false;
     while (t > 0) {
       AudioManager.instance.Play("Kick");
-      time.text = t.ToString();
+      countDownText.text = t.ToString();
       yield return new WaitForSeconds(exerciseWarmUpCountdownInterval);
       t--;
     }
