@@ -27,7 +27,7 @@ public class Drone : MonoBehaviour, IDamageable
     public event Action<int> OnDestroyed;
 
     public event Action OnActivate;
-    private bool isInvulernable = false;
+    private bool isInvulnerable = false;
 
     private DroneSpawner droneSpawner;
     private bool hasEnteredArena = false;
@@ -135,14 +135,14 @@ public class Drone : MonoBehaviour, IDamageable
 
     public bool Invulnerability
     {
-        get { return isInvulernable; }
-        set { isInvulernable = value; }
+        get { return isInvulnerable; }
+        set { isInvulnerable = value; }
     }
 
     public void TakeDamage(float damage)
     {
         // Health at or below zero blocks repeat calls, so Die runs once per Init.
-        if (isInvulernable || currentHealth <= 0)
+        if (isInvulnerable || currentHealth <= 0)
             return;
 
         currentHealth -= damage;

@@ -323,21 +323,21 @@ public class LaserGun : MonoBehaviour, IWeapon
             {
                 // Single player keeps the player's own shade; networked play uses owner and
                 // power-up colours.
-                Color defaultOverridenColor = defaultColorX;
+                Color defaultOverriddenColor = defaultColorX;
                 if(networkPlayer != null)
                 {
                     bool isAttackMultiplied = !Mathf.Approximately(ship.attackModifier, 1f);
 
                     if (isAttackMultiplied)
                     {
-                        defaultOverridenColor = Colors.Purple;
+                        defaultOverriddenColor = Colors.Purple;
                     } else
                     {
-                        defaultOverridenColor = networkPlayer.isLocalPlayer ? Colors.Green : Colors.Red;
+                        defaultOverriddenColor = networkPlayer.isLocalPlayer ? Colors.Green : Colors.Red;
 
                     }
                 }
-                chargedVFX.SetColor(defaultOverridenColor);
+                chargedVFX.SetColor(defaultOverriddenColor);
 
                 chargedVFX.gameObject.SetActive(true);
             }

@@ -30,7 +30,7 @@ public class NetworkLobbyManagerAdvanced : NetworkLobbyManager {
 	public override void OnStartHost()
 	{
 		base.OnStartHost();
-		NetworkServer.RegisterHandler(clientGamePlayerSelectionMsgType, OnStringMessageRecieved);
+		NetworkServer.RegisterHandler(clientGamePlayerSelectionMsgType, OnStringMessageReceived);
 	}
 
 	public override void OnStopHost()
@@ -76,7 +76,7 @@ public class NetworkLobbyManagerAdvanced : NetworkLobbyManager {
 	{
 		base.OnLobbyClientConnect(conn);
 		if(conn.connectionId != 0) {
-			client.RegisterHandler(serverGamePlayerSelectionMsgType, OnStringMessageRecieved);
+			client.RegisterHandler(serverGamePlayerSelectionMsgType, OnStringMessageReceived);
 			string shipType = Singleton<GameManager>.instance.shipFleet.list[Singleton<GameManager>.instance.playerProfile.selectedShipIndex].type;
 			string dName = Singleton<GameManager>.instance.playerProfile.displayName;
 			var msg = new NetworkSystem.StringMessage(shipType+":"+dName);
@@ -129,7 +129,7 @@ public class NetworkLobbyManagerAdvanced : NetworkLobbyManager {
 		});
 	}
 	
-	void OnStringMessageRecieved(NetworkMessage netMsg)
+	void OnStringMessageReceived(NetworkMessage netMsg)
 	{
 		var info = netMsg.ReadMessage<NetworkSystem.StringMessage>();
 		string shiptype = info.value.Split(new char[]{':'})[0];

@@ -16,7 +16,7 @@ public class PlasmaMine : MonoBehaviour
 
     private ContactPoint2D[] contactPoints;
 
-    private Collider2D[] overlapCircleresults;
+    private Collider2D[] overlapCircleResults;
 
     private CircleCollider2D cc;
 
@@ -34,7 +34,7 @@ public class PlasmaMine : MonoBehaviour
 
         // The overlap test only needs to know whether any obstacle is hit, so two slots are
         // enough.
-        overlapCircleresults = new Collider2D[2];
+        overlapCircleResults = new Collider2D[2];
 
         cc = GetComponent<CircleCollider2D>();
 
@@ -91,7 +91,7 @@ public class PlasmaMine : MonoBehaviour
     {
         // Launching is refused while the mine overlaps an obstacle, such as when the muzzle is
         // inside a wall. The radius is scaled by the x scale only.
-        if (Physics2D.OverlapCircleNonAlloc(transform.position, cc.radius * transform.localScale.x, overlapCircleresults, obstacleLayer) == 0)
+        if (Physics2D.OverlapCircleNonAlloc(transform.position, cc.radius * transform.localScale.x, overlapCircleResults, obstacleLayer) == 0)
         {
             return true;
         }

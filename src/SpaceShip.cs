@@ -162,11 +162,11 @@ public partial class SpaceShip : MonoBehaviour, IDamageable, ISteeringTarget
         rb.AddForce(transform.up * BoostStrength * speedModifier);        
     }
 
-    private void SetColor(Color c, bool exlcludeX = false)
+    private void SetColor(Color c, bool excludeX = false)
     {
         for (int i = 0; i < spriteRenderers.Length; i++)
         {
-            if (exlcludeX && i == 0) continue;
+            if (excludeX && i == 0) continue;
             spriteRenderers[i].color = c;
         }
     }

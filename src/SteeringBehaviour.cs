@@ -17,7 +17,7 @@ public class SteeringBehaviour : MonoBehaviour
     private Vector2 velocity;
     private Vector2 steering;
     private Vector2 desiredVelocity;
-    private Collider2D[] overlapCirlceResults;
+    private Collider2D[] overlapCircleResults;
     private RaycastHit2D[] circleCastResults;
     [SerializeField] private LayerMask obstacleLayer;
     [HideInInspector] public ISteeringTarget target;
@@ -34,7 +34,7 @@ public class SteeringBehaviour : MonoBehaviour
     /// hits each frame. Extra colliders are dropped.
     /// </summary>
     private void Start() {
-        overlapCirlceResults = new Collider2D[4];
+        overlapCircleResults = new Collider2D[4];
         circleCastResults = new RaycastHit2D[2];
         target = Singleton<GameManager>.instance.gameInstances.playerOneShip.GetComponent<ISteeringTarget>();
 
@@ -109,7 +109,7 @@ public class SteeringBehaviour : MonoBehaviour
     /// away from the obstacle.
     /// </summary>
     public void Avoid() {
-        int colliding = Physics2D.OverlapCircleNonAlloc(transform.position, lookaheadRadius, overlapCirlceResults, obstacleLayer);
+        int colliding = Physics2D.OverlapCircleNonAlloc(transform.position, lookaheadRadius, overlapCircleResults, obstacleLayer);
         if (colliding > 0) {
             gizmoIsColliding = true;
 
@@ -216,10 +216,10 @@ public class SteeringBehaviour : MonoBehaviour
     /// the number of overlaps rises.
     /// </summary>
     public void Seperation() {
-        int colliding = Physics2D.OverlapCircleNonAlloc(transform.position, colliderRadius, overlapCirlceResults);
+        int colliding = Physics2D.OverlapCircleNonAlloc(transform.position, colliderRadius, overlapCircleResults);
         for (int i = 0; i < colliding; i++) {
-            if (overlapCirlceResults[i].transform != transform && overlapCirlceResults[i].CompareTag("Drone")) {
-                desiredVelocity = (Vector2)(transform.position - overlapCirlceResults[i].transform.position).normalized;
+            if (overlapCircleResults[i].transform != transform && overlapCircleResults[i].CompareTag("Drone")) {
+                desiredVelocity = (Vector2)(transform.position - overlapCircleResults[i].transform.position).normalized;
                 desiredVelocity *= (maxVelocity / colliding) * 0.5f;
                 steering += Vector2.ClampMagnitude(desiredVelocity - velocity, maxForce);
                 break;
