@@ -31,7 +31,7 @@ public class DifficultySelectUI : MonoBehaviour
         if (playerProfile.difficulty == PlayerProfile.Difficulty.None)
         {
             playerProfile.difficulty = PlayerProfile.Difficulty.Normal;
-            PlayerPrefs.SetInt("Difficulty", 1);
+            PlayerPrefs.SetInt("Difficulty", (int)PlayerProfile.Difficulty.Normal);
             UpdateSelectionButtons();
         }
         difficultyIcon.sprite = GameManager.instance.playerProfile.difficulty == PlayerProfile.Difficulty.Normal ? normalIcon : hardcoreIcon;
@@ -50,7 +50,7 @@ public class DifficultySelectUI : MonoBehaviour
 
     public void OnClickNormal()
     {
-        PlayerPrefs.SetInt("Difficulty", 1);
+        PlayerPrefs.SetInt("Difficulty", (int)PlayerProfile.Difficulty.Normal);
         AudioManager.instance.Play("Accept");
         playerProfile.difficulty = PlayerProfile.Difficulty.Normal;
         UpdateSelectionButtons();
@@ -59,7 +59,7 @@ public class DifficultySelectUI : MonoBehaviour
 
     public void OnClickHardcore()
     {
-        PlayerPrefs.SetInt("Difficulty", 2);
+        PlayerPrefs.SetInt("Difficulty", (int)PlayerProfile.Difficulty.Hardcore);
         playerProfile.difficulty = PlayerProfile.Difficulty.Hardcore;
         AudioManager.instance.Play("Accept");
         UpdateSelectionButtons();
