@@ -29,8 +29,7 @@ public class PickupExercise : MonoBehaviour, IExercise {
         items = GetComponentsInChildren<TutorialPickupItem>();
         shipSpawnPoint = transform.Find("ShipSpawnPoint");
 
-        // The items start hidden. The shown code never reveals them, so that must happen
-        // elsewhere.
+        // The items start hidden; SetupExercise shows them again through SetInActiveColor.
         for (int i = 0; i < items.Length; i++) {
             items[i].Hide();
         }
