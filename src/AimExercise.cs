@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-public partial class AimExercise : MonoBehaviour, IExercise {
+public class AimExercise : MonoBehaviour, IExercise {
     [SerializeField] private GameObject weaponPrefab;
     [SerializeField] private int timeLimit;
 

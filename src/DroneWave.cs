@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 
 [Obsolete]
-public partial class DroneWave : MonoBehaviour
+public class DroneWave : MonoBehaviour
 {
     [SerializeField] private bool enableAtStart;
 

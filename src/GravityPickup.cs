@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public partial class GravityPickup : MonoBehaviour
+public class GravityPickup : MonoBehaviour
 {
     [SerializeField]
     [Tooltip("Will Apply Damage only if velocity is greater than this value")]

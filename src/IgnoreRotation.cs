@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public partial class IgnoreRotation : MonoBehaviour {
+public class IgnoreRotation : MonoBehaviour {
 
 	Quaternion rotation;
 

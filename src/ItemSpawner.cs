@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 
-public partial class ItemSpawner : NetworkBehaviour
+public class ItemSpawner : NetworkBehaviour
 {
     [SerializeField] Transform[] spawnPoints;
     [SerializeField] Powerup[] powerups;

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-public partial class MegaDrone : MonoBehaviour, IDamageable
+public class MegaDrone : MonoBehaviour, IDamageable
 {
 	private enum State
 	{

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-public partial class MegaDrone2 : MonoBehaviour, IDamageable
+public class MegaDrone2 : MonoBehaviour, IDamageable
 {
 	private enum State
 	{

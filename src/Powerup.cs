@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 
 [RequireComponent(typeof(CircleCollider2D))]
-public partial class Powerup : NetworkBehaviour
+public class Powerup : NetworkBehaviour
 {
     /// <summary>
     /// The order must match the switch statements in RpcApplyEffect, RpcRemoveEffect and

@@ -3,7 +3,7 @@ using UnityEngine;
 using CnControls;
 using UnityStandardAssets.CrossPlatformInput;
 
-public partial class SpaceShip : MonoBehaviour, IDamageable, ISteeringTarget
+public class SpaceShip : MonoBehaviour, IDamageable, ISteeringTarget
 {
     private ShipInfo shipInfo;
 

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-public partial class UITweener : MonoBehaviour {
+public class UITweener : MonoBehaviour {
 
   public enum TweenType {
     ScaleFrom, MoveFrom, PunchScale, PingPong, ScaleTo, MoveTo
