@@ -26,8 +26,8 @@ public class AutoAddExercises : MonoBehaviour
 
             for (int j = 0; j < GameManager.instance.exercises.categories[i].exercies.Length; j++)
             {
-                GameObject _go = Instantiate(exerciseSelectTemplatePrefab, exercises);
-                _go.GetComponent<ExerciseSelectTemplate>().Init(exerciseIndex, j + 1);
+                GameObject exerciseEntry = Instantiate(exerciseSelectTemplatePrefab, exercises);
+                exerciseEntry.GetComponent<ExerciseSelectTemplate>().Init(exerciseIndex, j + 1);
 
                 exerciseIndex++;
             }

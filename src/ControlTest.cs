@@ -43,8 +43,8 @@ public class ControlTest : MonoBehaviour
     /// </summary>
     private void OnGUI()
     {
-        GUIStyle text = new GUIStyle();
-        text.fontSize = 30;
-        GUILayout.Label("Axis : " + axis, text);
+        GUIStyle style = new GUIStyle();
+        style.fontSize = 30;
+        GUILayout.Label("Axis : " + axis, style);
     }
 }
