@@ -124,7 +124,6 @@ namespace UnityEngine
             Type type = v.GetType();
             if (type.Assembly == typeof(object).Assembly) return v;
             object copy = type.IsValueType ? v : Activator.CreateInstance(type, true);
-            if (type.IsValueType) { object boxed = copy; CopyFields(v, boxed, map); return boxed; }
             CopyFields(v, copy, map);
             return copy;
         }

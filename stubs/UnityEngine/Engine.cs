@@ -180,13 +180,11 @@ namespace UnityEngine
         static readonly List<(MonoBehaviour mb, string method, float due, float repeat)> invokes = new List<(MonoBehaviour, string, float, float)>();
         static readonly List<GameObject> deferred = new List<GameObject>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
-        static int deferDepth, order;
+        static int deferDepth;
         static float fixedAccumulator;
         internal static int activeScene = -1, pendingScene = -1;
         internal static float levelLoadTime;
         internal static Action<float> physicsStep;
-
-        internal static int NextOrder() => ++order;
 
         internal static void Reset()
         {
@@ -303,8 +301,7 @@ namespace UnityEngine
             object[] pass = n == 0 ? null : args.Take(n).Concat(Enumerable.Repeat<object>(null, Math.Max(0, n - args.Length))).ToArray();
             try
             {
-                object r = m.Invoke(mb, pass);
-                if (r is IEnumerator routine && !mb.destroyed && mb.gameObject.activeInHierarchy) mb.StartCoroutine(routine);
+                if (m.Invoke(mb, pass) is IEnumerator routine && !mb.destroyed && mb.gameObject.activeInHierarchy) mb.StartCoroutine(routine);
             }
             catch (Exception e) { Report(e); }
             return true;

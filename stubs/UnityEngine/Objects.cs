@@ -71,7 +71,6 @@ namespace UnityEngine
         [NonSerialized] internal bool activeSelfValue = true;
         [NonSerialized] internal bool isPrefab;
         [NonSerialized] internal bool keptOnLoad;
-        [NonSerialized] internal readonly int order;
         [NonSerialized] Transform transformValue;
 
         public string tag = "Untagged";
@@ -82,7 +81,6 @@ namespace UnityEngine
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
-            order = Engine.NextOrder();
             transformValue = Array.IndexOf(components, typeof(RectTransform)) >= 0 ? new RectTransform() : new Transform();
             Attach(transformValue);
             Engine.Register(this);

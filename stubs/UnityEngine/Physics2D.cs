@@ -243,7 +243,7 @@ namespace UnityEngine
         static void Deliver(Collider2D self, Collider2D other, Vector2 normal, Vector2 point, Vector2 relative)
         {
             bool trigger = self.isTrigger || other.isTrigger;
-            object arg = trigger ? (object)other : new Collision2D
+            object arg = trigger ? other : new Collision2D
             {
                 collider = other, otherCollider = self, relativeVelocity = relative,
                 contacts = new[] { new ContactPoint2D { point = point, normal = normal, collider = other, otherCollider = self } }
