@@ -30,7 +30,7 @@ public class DroneTests : GameTest
     /// <summary>The Exercise scene with this exercise opened and set up (Normal).</summary>
     void Open(System.Func<GameObject> exercise)
     {
-        PlayerPrefs.SetInt("Difficulty", 1);
+        PlayerPrefs.SetInt("Difficulty", (int)PlayerProfile.Difficulty.Normal);
         Boot.Game(("Exercise", ExerciseScene(Drones.Arena)));
         Host.Frames(1);
         Put(3, exercise());
@@ -50,10 +50,10 @@ public class DroneTests : GameTest
     void Aim(Component target) { Toward(ship, At + Vector3.up); Host.Seconds(0.15f); Turn(target.transform.position); }
 
     /// <summary>Once the drone is inside the arena, turns to it when 10 degrees off and fires until it is gone.</summary>
-    void Shoot(Component d, int shots = 8)
+    void Shoot(Component d, int taps = 8)
     {
         Assert.True(Host.Until(() => In(d), 5));
-        for (int i = 0; i < shots && On(d); i++)
+        for (int i = 0; i < taps && On(d); i++)
         {
             if (Vector2.Angle(ship.transform.up, d.transform.position - At) > 10) Turn(d.transform.position);
             Tap();
@@ -219,7 +219,7 @@ public class DroneTests : GameTest
         Press();
         Turn(mega.transform.position);
         Host.Seconds(2.6f);
-        Vector3 Ahead(Collider2D c) => (Vector3)c.transform.TransformPoint(c.offset) - At;
+        Vector3 Ahead(Collider2D c) => c.transform.TransformPoint(c.offset) - At;
         Assert.True(Host.Until(() => colliders.Skip(1).Any(c => Vector3.Cross(Ahead(c), ship.transform.up).magnitude < 2 && Ahead(c).magnitude < Ahead(colliders[0]).magnitude), 7));
         Release();
         Host.Seconds(0.2f);

@@ -14,7 +14,7 @@ public static class Drones
     static LayerMask Player => LayerMask.GetMask("Player");
     static Quaternion Z(float angle) => Quaternion.Euler(0, 0, angle);
     static GameObject Layered(GameObject go) { go.layer = LayerMask.NameToLayer("Drone"); return go; }
-    static Vector2 V(float min, float max) => new Vector2(min, max);
+    static Vector2 Range(float min, float max) => new Vector2(min, max);
 
     /// <summary>A drone's laser, on the Drone layer (a drone's sight ray passes it).</summary>
     public static GameObject Laser() => Prefab<DroneLaser>("DroneLaser", go =>
@@ -23,18 +23,18 @@ public static class Drones
         go.AddComponent<SpriteRenderer>().tag = "DroneProjectile";
     });
 
-    public static GameObject Follow() => DronePrefab(go => go.AddComponent<Predator>().Set("seekForce", 100f), V(40, 60), V(25, 35));
+    public static GameObject Follow() => DronePrefab(go => go.AddComponent<Predator>().Set("seekForce", 100f), Range(40, 60), Range(25, 35));
     public static GameObject Shooter() => DronePrefab(go => go.AddComponent<Hunter>().Set("seekForce", 100f).gameObject
-        .AddComponent<DroneWeapon>().Set("laserPrefab", Laser()).Set("laserImpulse", 120f).Set("fireRate", 2f), V(60, 60), V(10, 10));
+        .AddComponent<DroneWeapon>().Set("laserPrefab", Laser()).Set("laserImpulse", 120f).Set("fireRate", 2f), Range(60, 60), Range(10, 10));
     public static GameObject Link() => DronePrefab(go => go.AddComponent<LineRenderer>().gameObject.AddComponent<LinkDrone>().Set("lookForConnectionsWait", 0.5f)
-        .Set("seekForce", 100f).Set("maxConnectionRange", 250f).Set("playerLayer", Player), V(20, 20), V(10, 10));
+        .Set("seekForce", 100f).Set("maxConnectionRange", 250f).Set("playerLayer", Player), Range(20, 20), Range(10, 10));
     public static GameObject Lite() => DronePrefab(go => go.AddComponent<SteeringBehaviour>().Set("maxForce", 4f).Set("maxVelocity", 60f).Set("drag", 1f)
-        .gameObject.AddComponent<Reaper>(), V(60, 60), V(10, 10));
-    public static GameObject Circler(Vector2 centre, float radius) => DronePrefab(go => go.AddComponent<DroneX>().Set("center", centre).Set("radius", radius), V(0, 0), V(10, 10));
+        .gameObject.AddComponent<Reaper>(), Range(60, 60), Range(10, 10));
+    public static GameObject Circler(Vector2 centre, float radius) => DronePrefab(go => go.AddComponent<DroneX>().Set("center", centre).Set("radius", radius), Range(0, 0), Range(10, 10));
 
     /// <summary>A mega drone (tagged Drone, turning 15 degrees a second): a circle of radius 20 on a kinematic body and
     /// four "Part" children, each a health light with a circle of radius 8; part adds each part's pieces.</summary>
-    static GameObject Mega<T>(Action<GameObject, int> part, params (string, object)[] fields) where T : Component => Host.Prefab(() =>
+    static GameObject Mega<T>(Action<GameObject, int> part, params (string field, object value)[] fields) where T : Component => Host.Prefab(() =>
     {
         GameObject go = Layered(Obj(typeof(T).Name));
         go.tag = "Drone";
@@ -48,7 +48,7 @@ public static class Drones
             return p.GetComponent<SpriteRenderer>();
         }).ToArray();
         T c = go.AddComponent<T>().Set("destructionVFXPrefab", Effect("MegaExplosion", true)).Set("turnSpeed", 15f).Set("healthIndicators", lights);
-        foreach (var f in fields) c.Set(f.Item1, f.Item2);
+        foreach (var f in fields) c.Set(f.field, f.value);
         return go;
     });
 
@@ -71,7 +71,7 @@ public static class Drones
             p.transform.SetPositionAndRotation(Z(90 * i) * Vector2.up * 40, Z(90 * i));
             Obj("Laser", p.transform, true, typeof(LineRenderer));
             p.AddComponent<MegaDrone2Part>().Set("playerLayer", Player);
-        }, ("maxDistance", 50f), ("minMaxHealthNormal", V(30, 50)), ("minMaxHealthHardcore", V(60, 80)));
+        }, ("maxDistance", 50f), ("minMaxHealthNormal", Range(30, 50)), ("minMaxHealthHardcore", Range(60, 80)));
         mega.GetComponent<MegaDrone2>().Set("droneParts", mega.GetComponentsInChildren<MegaDrone2Part>());
         return mega;
     }

@@ -52,19 +52,19 @@ public static class Duel
             .Set("powerups", powerups).Set("spawnVFX", Ships.Effect("SpawnVFX", true)).Set("minMaxDuration", new Vector2(2, 3));
 
         Transform canvas = Boot.Obj("Canvas", null, true, typeof(RectTransform)).transform;
-        Text T(string name, GameObject parent) => Boot.UIElement<Text>(name, parent.transform);
+        Text AddText(string name, GameObject parent) => Boot.UIElement<Text>(name, parent.transform);
         GameObject Panel(string name, bool active = false) => Boot.Obj(name, canvas, active, typeof(RectTransform));
         // GameUI's Start finds the texts of the round screen and the power-up notice: both start active.
         GameObject round = Panel("RoundStartScreen", true), results = Panel("ResultScreen"), info = Panel("PowerupInfo", true), countDown = Panel("CountDown");
-        T("Text", round); T("Number", countDown);
-        Boot.UIElement<Image>("Icon", info.transform); T("Text", info);
+        AddText("Text", round); AddText("Number", countDown);
+        Boot.UIElement<Image>("Icon", info.transform); AddText("Text", info);
         UITweener notice = info.AddComponent<UITweener>();
         notice.disableSettings = new[] { new UITweener.TweenSettings { type = UITweener.TweenType.ScaleTo, time = 1 } };
         ResultScreenUI resultUI = results.AddComponent<ResultScreenUI>().Set("rematchButton", Panel("Rematch", true));
-        foreach (string f in new[] { "oneScore", "oneName", "twoScore", "twoName", "statusText", "resultText" }) resultUI.Set(f, T(f, results));
+        foreach (string f in new[] { "oneScore", "oneName", "twoScore", "twoName", "statusText", "resultText" }) resultUI.Set(f, AddText(f, results));
         GameUI ui = canvas.gameObject.AddComponent<GameUI>().Set("roundStartScreen", round).Set("itemSpawner", spawner).Set("powerupInfo", notice);
-        ui.oneScore = T("OneScore", canvas.gameObject); ui.twoScore = T("TwoScore", canvas.gameObject);
-        ui.p1Name = T("P1Name", canvas.gameObject); ui.p2Name = T("P2Name", canvas.gameObject); ui.newsText = T("News", canvas.gameObject);
+        ui.oneScore = AddText("OneScore", canvas.gameObject); ui.twoScore = AddText("TwoScore", canvas.gameObject);
+        ui.p1Name = AddText("P1Name", canvas.gameObject); ui.p2Name = AddText("P2Name", canvas.gameObject); ui.newsText = AddText("News", canvas.gameObject);
         ui.resultScreenUI = resultUI; ui.highLatencyWarning = Panel("HighLatency");
         ui.playerOneHealth = Boot.UIElement<Image>("P1Health", canvas); ui.playerTwoHealth = Boot.UIElement<Image>("P2Health", canvas);
 

@@ -7,7 +7,7 @@ using Xunit;
 
 public class HomeTests : GameTest
 {
-    static readonly (string, Action)[] Screens = { ("ShipSelect", () => { }), ("ExerciseSelect", () => { }),
+    static readonly (string, Action)[] ButtonScenes = { ("ShipSelect", () => { }), ("ExerciseSelect", () => { }),
         ("TestGround", () => { }), ("LANSetupAdvanced", () => { }) };
 
     static HomeUI Home => Find<HomeUI>();
@@ -15,7 +15,7 @@ public class HomeTests : GameTest
     static PlayerProfile Profile => GameManager.instance.playerProfile;
     static GameObject Notice => (GameObject)UIHelper.instance.Get("notify");
 
-    static void StartGame() { Boot.Game(Screens); Host.Seconds(1); }
+    static void StartGame() { Boot.Game(ButtonScenes); Host.Seconds(1); }
 
     [Fact]
     public void OptionsMuteMusicAndEffectsPickAColourAndHoldAfterARestart()

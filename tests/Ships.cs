@@ -9,9 +9,9 @@ using UnityStandardAssets.CrossPlatformInput;
 /// A ship is a circle of radius 10, its muzzle (LaserSpawnPoint) 16 ahead.</summary>
 public static class Ships
 {
-    public static GameObject Child(GameObject parent, string name, float y = 0, params Type[] parts)
+    public static GameObject Child(GameObject parent, string name, float y = 0, params Type[] components)
     {
-        GameObject go = Boot.Obj(name, parent.transform, true, parts);
+        GameObject go = Boot.Obj(name, parent.transform, true, components);
         go.transform.localPosition = new Vector3(0, y);
         return go;
     }

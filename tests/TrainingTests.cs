@@ -19,9 +19,9 @@ public class TrainingTests : GameTest
     GameObject Bar => ((Image)ui.Get("progressBarFill")).transform.parent.gameObject;
     bool Controls => GameManager.instance.gameInstances.playerController.isActive;
 
-    static void Launch(int difficulty = 1)
+    static void Launch(PlayerProfile.Difficulty difficulty = PlayerProfile.Difficulty.Normal)
     {
-        PlayerPrefs.SetInt("Difficulty", difficulty);
+        PlayerPrefs.SetInt("Difficulty", (int)difficulty);
         Boot.Game(("Exercise", ExerciseScene()), ("Tutorial", TutorialScene));
         Host.Frames(1);
     }
@@ -214,7 +214,7 @@ public class TrainingTests : GameTest
     {
         PlayerPrefs.SetInt("MaxUnlockedExerciseNormal", 3);
         PlayerPrefsX.SetBoolArray("HardcoreBadges", new[] { true, false });   // saved when there were two exercises
-        Launch(2);
+        Launch(PlayerProfile.Difficulty.Hardcore);
         Put(2, Pickup(9, 6, new Vector2(50, 0), new Vector2(-50, 0)), type: Type.Movement);
         Play(2);
         SpriteRenderer[] items = Find<PickupExercise>().GetComponentsInChildren<SpriteRenderer>();
