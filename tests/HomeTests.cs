@@ -57,6 +57,8 @@ public class HomeTests : GameTest
         Assert.True(Home.MusicToggle.enabled && Home.SFXToggle.enabled);
         Assert.All(Audio.sounds, s => Assert.Equal(0f, s.source.volume));
         Assert.False(Audio.musicSource.enabled);
+        Home.ToggleMusic();
+        Assert.Equal(("Menu", true), (Audio.musicSource.clip.name, Audio.musicSource.isPlaying));
         NoErrors();
     }
 

@@ -269,7 +269,9 @@ namespace UnityEngine
             bool active = go.activeInHierarchy;
             if (!(c is MonoBehaviour mb))
             {
-                if (active && !c.engineAwoken) { c.engineAwoken = true; c.EngineAwake(); }
+                bool live = active && (!(c is Behaviour b) || b.enabled);
+                if (live && !c.engineAwoken) { c.engineAwoken = true; c.EngineAwake(); }
+                else if (!live && c is Behaviour) c.engineAwoken = false;
                 return;
             }
             if (active && !mb.awoken)
